@@ -230,7 +230,7 @@ public class BasicMob : MonoBehaviour, IDamageable
                     {
                         if (colliders[i].CompareTag("Player"))
                         {
-                            VoxelPlayEnvironment.instance.player.player.Damage(attackDamage);
+                            VoxelPlayEnvironment.instance.player.player.Damage(attackDamage, Element.Normal);
                         }
                         else
                         {

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityStandardAssets.CrossPlatformInput;
-using UnityStandardAssets.Utility;
 using VoxelPlay;
 using Random = UnityEngine.Random;
 

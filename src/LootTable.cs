@@ -37,7 +37,7 @@ public class LootTable : ScriptableObject
                 int count = Random.Range(loot[i].minDrop, loot[i].maxDrop + 1);
 
                 if (count > 0)
-                    VoxelPlayEnvironment.instance.CreateRecoverableVoxel(position, loot[i].item, Color.white, count: count);
+                    VoxelPlayEnvironment.instance.CreateRecoverableVoxel(position, loot[i].item, Color.white, quantity: count);
             }
         }
     }

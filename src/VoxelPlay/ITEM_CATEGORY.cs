@@ -10,7 +10,11 @@ namespace VoxelPlay {
         Voxel,
         Torch,
         NonPlaceableItem,
-        Tool
+        Tool,
+        Block,
+        Utility,
+        Ornament,
+        FoodMade
     }
 
 }
