@@ -269,10 +269,10 @@ namespace UnityEngine
             if (!(c is Transform)) c.gameObject.components.Remove(c);
         }
 
-        /// <summary>Destroys every root object not kept by DontDestroyOnLoad (a scene change).</summary>
-        public static void UnloadScene()
+        /// <summary>Destroys every root object not kept by DontDestroyOnLoad (a scene change), or all of them (a new start).</summary>
+        public static void UnloadScene(bool everything = false)
         {
-            foreach (var g in GameObject.all.Where(g => g.transform.parent == null && !g.keepOnLoad).ToList())
+            foreach (var g in GameObject.all.Where(g => g.transform.parent == null && (everything || !g.keepOnLoad)).ToList())
                 DestroyNow(g);
         }
     }
