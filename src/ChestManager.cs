@@ -14,8 +14,8 @@ public class ChestManager : MonoBehaviour
     public Dictionary<Vector3, Chest> chests;
     public Chest currentChest;
     /// <summary>
-    /// GetItem, GetItemDurability and GetItemQuantity take a UI index shifted by this offset, so
-    /// index 24 is chest slot 0. GetName and the mutators take the raw slot index.
+    /// Chest slots are numbered in the UI from this offset on, so UI index 24 is chest slot 0. The
+    /// methods here take the slot index.
     /// </summary>
     public int offset = 24;
 
@@ -66,14 +66,14 @@ public class ChestManager : MonoBehaviour
 
     public ItemDefinition GetItem(int index)
     {
-        return currentChest?.chestInventory[index - offset].item;
+        return currentChest?.chestInventory[index].item;
     }
 
     public int GetItemDurability(int index)
     {
         if (currentChest != null)
         {
-            return currentChest.chestInventory[index - offset].durability;
+            return currentChest.chestInventory[index].durability;
         }
         return 0;
     }
@@ -82,7 +82,7 @@ public class ChestManager : MonoBehaviour
     {
         if (currentChest != null)
         {
-            return currentChest.chestInventory[index - offset].quantity;
+            return currentChest.chestInventory[index].quantity;
         }
 
         return 0;

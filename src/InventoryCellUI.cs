@@ -5,9 +5,12 @@ using UnityEngine.UI;
 
 /// <summary>
 /// One slot on screen: icon, count and durability bar. A click reports the slot index through
-/// itemSelected while the slot is clickable.
+/// itemSelected while the slot is clickable. A slot handed the controller (the inventory window's)
+/// names its item when pressed and can be dragged; indices from ChestManager.offset on are chest
+/// slots.
 /// </summary>
-public class InventoryCellUI : MonoBehaviour, IPointerClickHandler
+public class InventoryCellUI : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerEnterHandler,
+    IPointerExitHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public Image icon;
     public Text quantityText;
@@ -16,10 +19,19 @@ public class InventoryCellUI : MonoBehaviour, IPointerClickHandler
 
     [NonSerialized] public CellState state;
     public Action<int> itemSelected;
+    [NonSerialized] public FPController controller;
+    /// <summary>
+    /// Releasing a drag outside this area throws the item away.
+    /// </summary>
+    [NonSerialized] public RectTransform inventoryArea;
 
     int index;
     bool clickable = true;
     bool dragable = true;
+    bool dragging;
+
+    bool IsChest => index >= InteractablesManager.chestManager.offset;
+    int Slot => IsChest ? index - InteractablesManager.chestManager.offset : index;
 
     public void SetIndex(int index)
     {
@@ -63,5 +75,46 @@ public class InventoryCellUI : MonoBehaviour, IPointerClickHandler
         {
             itemSelected?.Invoke(index);
         }
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        if (controller) controller.ShowItemName(IsChest, Slot);
+    }
+
+    /// <summary>
+    /// An empty slot is not dragged.
+    /// </summary>
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        dragging = controller && dragable && icon.enabled;
+        if (dragging) controller.DragItem(IsChest, Slot);
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (dragging)
+        {
+            controller.PointerOutsideInventory(!inventoryArea.rect.Contains(eventData.position - (Vector2)inventoryArea.position));
+        }
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (dragging)
+        {
+            dragging = false;
+            controller.SwitchItems();
+        }
+    }
+
+    public void OnPointerEnter(PointerEventData eventData)
+    {
+        if (controller) controller.OverItem(IsChest, Slot);
+    }
+
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        if (controller) controller.OutItem(IsChest, Slot);
     }
 }

@@ -390,6 +390,7 @@ public class Player : IInventory, IExperience, IDamageable
             int left = item2Chest ? chestManager.AddItem(item1, item2Index, item1Quantity) : AddItemToIndex(item1, item2Index, item1Quantity);
             if(item1Quantity != left)
             {
+                if (!item1Chest) AddItemToItemCount(item1.id, left - item1Quantity);
                 if(left == 0)
                 {
                     if (item1Chest)
@@ -408,7 +409,7 @@ public class Player : IInventory, IExperience, IDamageable
                 }
                 else
                 {
-                    inventory[item1Index].quantity = left;
+                    inventory[item1Index].RemoveItem(item1Quantity - left);
                 }
                 return;
             }
@@ -420,7 +421,7 @@ public class Player : IInventory, IExperience, IDamageable
             if ((item1Chest && !item2Chest) || (!item1Chest && item2Chest))
             {
                 if (item1) AddItemToItemCount(item1.id, item1Chest ? item1Quantity : -item1Quantity);
-                if (item2) AddItemToItemCount(item2.id, item2Chest ? -item2Quantity : item2Quantity);
+                if (item2) AddItemToItemCount(item2.id, item2Chest ? item2Quantity : -item2Quantity);
             }
             
             if (item1Chest)
@@ -757,7 +758,13 @@ public class Player : IInventory, IExperience, IDamageable
 
     public List<InventoryItem> GetAllInventory()
     {
-        return new List<InventoryItem>();
+        List<InventoryItem> items = new List<InventoryItem>();
+        for (int i = 0; i < inventory.Length; i++)
+        {
+            items.Add(inventory[i].GetItem());
+        }
+
+        return items;
     }
 
     public void GetInventoryNum(out int quick, out int inventory)
