@@ -176,7 +176,7 @@ public static partial class Host
         EngineLoop.Frame();
     }
 
-    /// <summary>What the screen shows: each enabled canvas with its texts and cells, and the player.</summary>
+    /// <summary>What the screen shows: each enabled canvas with its texts, pictures and cells, the player and the world's moving parts.</summary>
     public static string Show()
     {
         var s = new StringBuilder();
@@ -199,6 +199,8 @@ public static partial class Host
                     s.AppendLine($"  {g.name}: {text.text}");
                 else if (image && image.enabled && image.fillAmount < 1 && !g.GetComponentInParent<InventoryCellUI>())
                     s.AppendLine($"  {g.name}: {image.fillAmount:0.00}");
+                else if (g.GetComponent<RawImage>() is RawImage picture && picture.enabled && picture.texture)
+                    s.AppendLine($"  {g.name}: {picture.texture.name}");
             }
         }
         var env = VoxelPlayEnvironment.instance;
@@ -209,6 +211,7 @@ public static partial class Host
             s.AppendLine($"player at {t.position} yaw {t.eulerAngles.y:0.0} pitch {cam.localEulerAngles.x:0.0} health {env.player.player.GetHealth()}" +
                          $" level {env.level} exp {env.experience} points {env.levelPoints} time {env.currentTime:0.0}h");
         }
+        ShowScenery(s);
         return s.ToString();
     }
 }

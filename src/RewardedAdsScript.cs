@@ -42,7 +42,7 @@ public class RewardedAdsScript : MonoBehaviour, IUnityAdsListener
         {
             case ShowResult.Finished:
                 // Reward the user for watching the ad to completion.
-                adsFinished();
+                adsFinished?.Invoke();
                 // Cleared after use so a later finish cannot pay out the same reward twice.
                 adsFinished = null;
                 break;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI (and UnityEngine.Canvas): UI components that hold their
-// state without drawing. Button and Toggle answer pointer clicks; Slider and Toggle report value
-// changes through onValueChanged as Unity's do.
+// state without drawing. Button and Toggle answer pointer clicks, Slider a press or drag along its
+// width; Slider and Toggle report value changes through onValueChanged as Unity's do.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -102,7 +102,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         public class SliderEvent : UnityEvent<float> { }
 
@@ -141,6 +141,17 @@ namespace UnityEngine.UI
                 current = v;
                 onValueChanged.Invoke(current);
             }
+        }
+
+        public void OnPointerDown(PointerEventData eventData) => OnDrag(eventData);
+
+        /// <summary>The pointer's place along the width sets the value: left end min, right end max.</summary>
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            var rect = ((RectTransform)transform).rect;
+            var x = (eventData.position.x - transform.position.x) / transform.lossyScale.x;
+            value = Mathf.Lerp(min, max, Mathf.InverseLerp(rect.xMin, rect.xMax, x));
         }
     }
 

@@ -22,6 +22,8 @@ namespace CyneVik.Ads
         private float delayBeforeFirstAd;
         private string[] adNetworkPriority;
         private bool showAdOnExit;
+        [SerializeField]
+        private string pingAddress = "8.8.8.8"; // google DNS
 
         private List<AdNetworkInterface> adNetworks;
 
@@ -197,7 +199,7 @@ namespace CyneVik.Ads
         {
             float startTime = Time.time;
 
-            Ping someServer = new Ping("8.8.8.8"); // google DNS
+            Ping someServer = new Ping(pingAddress);
 
             while (true)
             {

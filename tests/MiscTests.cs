@@ -1,0 +1,173 @@
+using System.Linq;
+using CyneVik.Ads;
+using NiceJson;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Profiling;
+using UnityStandardAssets.CrossPlatformInput;
+using VoxelPlay;
+using Xunit;
+
+/// <summary>Pause and settings, ads, the skin slot, the small components and NiceJson.</summary>
+public class MiscTests
+{
+    [Fact]
+    public void PauseStopsTimeSettingsReachTheControlsAndComeBackAndExitRunsTime()
+    {
+        var data = Play.World();
+        var stickBase = GameObjectNamed("StickBase").GetComponent<RectTransform>();
+        var size = stickBase.sizeDelta.x;
+        Play.Run("key Escape");
+        Assert.Equal(0, Time.timeScale);
+        Play.Run("tap CrosshairToggle", "drag SensitivitySlider 25 0 0.3", "drag StickSizeSlider -30 0 0.3", "tap PauseButton");
+        Assert.Equal(1, Time.timeScale);
+        Assert.DoesNotContain("[PauseMenu]", Play.Run("show"));
+        Assert.Equal(2.27f, Object.FindObjectOfType<IOTouchPad>().sensitivityX, 2);
+        Assert.Equal(size / 1.75f, stickBase.sizeDelta.x, 1);
+        Play.Run("tap TouchPad");
+        Assert.Equal(new Vector3(900, 270, 0), CrossPlatformInputManager.mousePosition);
+
+        // The stick reads a size from the older scale divided by 20 on the next start.
+        PlayerPrefs.SetFloat("StickSize", 60);
+        Play.World(data);
+        var shown = Play.Run("tap PauseButton", "show");
+        Assert.Contains("CrosshairToggle: off", shown);
+        Assert.Contains("SensitivitySlider: 2.27", shown);
+        Assert.Equal(2.27f, Object.FindObjectOfType<IOTouchPad>().sensitivityX, 2);
+        Assert.Equal(size * 3 / 1.75f, GameObjectNamed("StickBase").GetComponent<RectTransform>().sizeDelta.x, 0);
+
+        Play.Run("tap ExitButton", "wait 0.5");
+        Assert.Equal(1, Time.timeScale);
+        Assert.NotNull(Object.FindObjectOfType<LevelLoading>());
+    }
+
+    [Fact]
+    public void AdButtonsReportFailedOrSkippedAdsAndTheQuitButtonShowsOneAdThenQuits()
+    {
+        Advertisement.ResetForTest();
+        Play.World();
+        Assert.Contains("AdText: No ad available", Play.Run("tap PauseButton", "tap AdButton", "show"));
+        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Skipped);
+        Assert.Contains("AdText: Ad skipped", Play.Run("tap AdOkButton", "tap AdButton", "show"));
+
+        Advertisement.SetReadyForTest("video", ShowResult.Finished);
+        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
+        Play.Run("tap AdOkButton", "tap QuitButton");
+        Assert.False(Host.quit);
+        Assert.False(Advertisement.IsReady());
+        Play.Run("tap QuitButton");
+        Assert.True(Host.quit);
+    }
+
+    [Fact]
+    public void RewardedResultsReachTheirCallbacksAndInterstitialsArePaced()
+    {
+        Advertisement.ResetForTest();
+        Play.World();
+        var ads = AdManager.Instance;
+        int rewards = 0, failed = 0;
+        ads.adsFailed.AddListener(() => failed++);
+        ads.ShowRewarded(() => rewards++, null);
+        Assert.Equal((0, 1), (rewards, failed));
+        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
+        ads.ShowRewarded(() => rewards++, null);
+        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Failed);
+        ads.ShowRewarded(() => rewards++, null);
+        Play.Run("wait 0.1");
+        Assert.Equal((1, 2), (rewards, failed));
+
+        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
+        RewardedAdsScript.instance.ShowAd(() => rewards++);
+        Assert.Equal(2, rewards);
+        Assert.Null(RewardedAdsScript.instance.adsFinished);
+
+        Advertisement.SetReadyForTest("video", ShowResult.Finished);
+        Assert.True(ads.ShowFull());
+        Advertisement.SetReadyForTest("video", ShowResult.Finished);
+        Play.Run("wait 30");
+        Assert.False(ads.ShowFull());
+        Play.Run("wait 11");
+        Assert.True(ads.ShowFull());
+    }
+
+    [Fact]
+    public void ConnectionCheckAnswersWithinThreeSeconds()
+    {
+        Play.World();
+        int answers = 0;
+        AdManager.Instance.CheckInternetConnection(() => answers++, () => answers++);
+        Play.Run("wait 3.2");
+        Assert.Equal(1, answers);
+    }
+
+    [Fact]
+    public void SkinSlotShowsItsCostSelectsUnlocksAndAnswersAClick()
+    {
+        Play.Menu();
+        var slot = Object.FindObjectOfType<SkinSlotUI>();
+        int clicks = 0;
+        slot.skinClicked += () => clicks++;
+        var shown = Play.Run("tap SkinBackground", "show");
+        Assert.Equal(1, clicks);
+        Assert.Contains("SkinBackground: selected background", shown);
+        Assert.Contains("AdCostText: 2", shown);
+        Assert.DoesNotContain("UnlockedCheck", shown);
+
+        slot.SetNewCost(1);
+        Assert.Contains("AdCostText: 1", Play.Run("show"));
+        slot.SetNewCost(0);
+        shown = Play.Run("show");
+        Assert.DoesNotContain("AdCostText", shown);
+        Assert.Contains("UnlockedCheck: selected check", shown);
+
+        slot.UnlockSlot(true);
+        slot.SelectSlot(false);
+        Assert.Contains("SkinBackground: locked background", Play.Run("show"));
+    }
+
+    [Fact]
+    public void RamLightWindmillAndCloudsRunInTheWorld()
+    {
+        Play.World();
+        var shown = Play.Run("show");
+        var ram = Profiler.GetTotalAllocatedMemory() / (1024 * 1024);
+        Assert.InRange(long.Parse(shown.Split('\n').First(l => l.Contains("RAMText:")).Split(':')[1]), ram - 2, ram + 2);
+        Assert.True(Object.FindObjectOfType<VoxelCloudsAnimator>().cloudChunks[0].transform.position.x > 500);
+
+        var light = GameObjectNamed("PlayerLight").GetComponent<Light>();
+        var windmill = GameObjectNamed("Windmill").transform;
+        var turned = windmill.eulerAngles.z;
+        var seen = Enumerable.Range(0, 30).Select(_ => { Play.Run("wait 0.1"); return light.intensity; }).ToList();
+        Assert.All(seen, i => Assert.InRange(i, 0.9f, 1.1f));
+        Assert.True(seen.Distinct().Count() > 10);
+        Assert.Equal(turned + 30, windmill.eulerAngles.z, 0);
+    }
+
+    [Fact]
+    public void DeathsTakeEffectsFromThePoolAndTheyComeBackAfterSixSeconds()
+    {
+        Play.World();
+        Play.Run("tap PauseButton", "tap ExitButton", "tap World0", "tap PlayButton", "wait 5");
+        for (int i = 0; i < 5; i++) ParticleStarter.instance.SetPartciles(new Vector3(i, 11, 0));
+        var playing = Object.FindObjectsOfType<Particle>();
+        Assert.Equal(4, playing.Length);
+        Assert.All(playing, p => Assert.True(p.particle.isPlaying));
+        Assert.Contains("Death Particles(Clone) playing at (3.00, 11.00, 0.00)", Play.Run("show"));
+
+        Play.Run("wait 6.1");
+        Assert.Empty(Object.FindObjectsOfType<Particle>());
+        ParticleStarter.instance.SetPartciles(Vector3.zero);
+        Assert.Single(Object.FindObjectsOfType<Particle>());
+    }
+
+    [Fact]
+    public void JsonObjectPrintsNestedValuesNullsAndEscapedStrings()
+    {
+        var inner = new JsonObject { { "level", new JsonValue(3) }, { "alive", new JsonValue(true) } };
+        var json = new JsonObject { { "name", new JsonValue("say \"hi\"\n\\") }, { "player", inner }, { "chest", null }, { "empty", new JsonObject() } };
+        Assert.Equal("{\"name\":\"say \\\"hi\\\"\\n\\\\\",\"player\":{\"level\":3,\"alive\":true},\"chest\":null,\"empty\":{}}", json.ToString());
+    }
+
+    static GameObject GameObjectNamed(string name) =>
+        Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).First(g => g.name == name);
+}
