@@ -111,7 +111,7 @@ public static partial class Host
         var door = Voxel("door", RenderType.CustomRotate, 3, type: VoxelType.Door);
         door.modelPieces = new[] { doorTop };
         door.modelDirection = Vector3.up;
-        door.interactableOpenRotation = new Vector3(0, 90, 0);
+        door.interactableOpenRotation = doorTop.interactableOpenRotation = new Vector3(0, 90, 0);
         doorTop.canBeCollected = false;
         var bedHead = Voxel("bed head", RenderType.Custom, 2, type: VoxelType.Bed);
         var bed = Voxel("bed", RenderType.Custom, 2, type: VoxelType.Bed);

@@ -210,6 +210,11 @@ public static partial class Host
             var cam = env.player.camera.transform;
             s.AppendLine($"player at {t.position} yaw {t.eulerAngles.y:0.0} pitch {cam.localEulerAngles.x:0.0} health {env.player.player.GetHealth()}" +
                          $" level {env.level} exp {env.experience} points {env.levelPoints} time {env.currentTime:0.0}h");
+            var aim = env.highlightedVoxel;
+            var voxel = env.GetVoxel(aim.voxelCenter, false);
+            if (aim.chunk) s.AppendLine($"aim {(voxel.isEmpty ? "nothing" : voxel.type.name)} at {aim.voxelCenter} rotation {voxel.rotation}");
+            foreach (var pickup in Object.FindObjectsOfType<RecoverableVoxel>())
+                s.AppendLine($"pickup {pickup.item.name} x{pickup.quantity} at {pickup.transform.position}");
         }
         ShowScenery(s);
         return s.ToString();

@@ -633,7 +633,6 @@ public class FPController : MonoBehaviour, IButtonPressing {
 					player.UseToolInHand(1);
 				}
 
-				GetMousePoisition();
 				if (preloader) {
 					// The progress indicator shows a full bar for a collected block and an empty
 					// one otherwise; on a partial hit it shows the fraction of resistance already
@@ -647,6 +646,8 @@ public class FPController : MonoBehaviour, IButtonPressing {
 				} else if (vd.renderType == RenderType.Custom || vd.renderType == RenderType.CustomRotate) {
 					InteractablesManager.DestroyVoxel(voxelPosition);
 				}
+				// Aims anew once the other piece of a model is gone too.
+				GetMousePoisition();
 			}
 			else {
 				animator.SetTrigger("Hit");
@@ -720,6 +721,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 			text = text || Vector3.SqrMagnitude(pos - characterController.transform.position) >= 0.5f && Vector3.SqrMagnitude(pos - Camera.main.transform.position) >= 0.5f &&
 			       Vector3.SqrMagnitude(pos - (characterController.transform.position - new Vector3(0,0.9f,0))) >= 0.5f;
 			text = text && InteractablesManager.CheckDynamicItem(pos);
+			Vector3 pos2 = pos;
 			
 			if (text &&
 			    player.inventory[player.quickAccessSelectedIndex].item.category == ITEM_CATEGORY.Voxel) {
@@ -732,7 +734,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 					} else y = (int) y / 90;
 
 					y *= 90;
-					var pos2 = Misc.RotatePointAroundPivot(pos + player.inventory[player.quickAccessSelectedIndex].item.voxelType.modelDirection, pos, y);
+					pos2 = Misc.RotatePointAroundPivot(pos + player.inventory[player.quickAccessSelectedIndex].item.voxelType.modelDirection, pos, y);
 					pos2 = Misc.RedoVoxelPosition(pos2);
 					text = text && InteractablesManager.CheckDynamicItem(pos2);
 					if (text) {
@@ -743,7 +745,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 			}
 
 			if (text) {
-				var emptyVoxel = hitInfo.voxel.isEmpty;
+				var emptyVoxel = env.GetVoxel(pos, false).isEmpty;
 				// Flora on the hit cell is replaced instead of building next to it.
 				if (hitInfo.voxel.type.renderType == RenderType.CutoutCross) {
 					// Destroy Flora if exists
@@ -781,6 +783,17 @@ public class FPController : MonoBehaviour, IButtonPressing {
 						env.VoxelPlace(pos, promoted ? player.inventory[player.quickAccessSelectedIndex].item.voxelType.promotesTo : player.inventory[player
 							.quickAccessSelectedIndex].item.voxelType, false, orientation, hitInfo.normal == Vector3.up
 						);
+						var model = player.inventory[player.quickAccessSelectedIndex].item.voxelType;
+						if (model.modelPieces.Length != 0) {
+							// The second piece goes on the cell checked above; both are registered so
+							// that breaking either removes both, and a door so that a tap opens both.
+							env.VoxelPlace(pos2, model.modelPieces[0], false, orientation);
+							env.GetVoxelIndex(pos, out VoxelChunk chunk, out int index);
+							env.GetVoxelIndex(pos2, out VoxelChunk chunk2, out int index2);
+							InteractablesManager.AddVoxel(pos, chunk, index, pos2);
+							InteractablesManager.AddVoxel(pos2, chunk2, index2, pos);
+							if (model.type == VoxelType.Door) InteractablesManager.RegisterDoor(pos, chunk, index, pos2, chunk2, index2);
+						}
 						PlayAudio(player.inventory[player.quickAccessSelectedIndex].item.voxelType.buildSound);
 						break;
 					case ITEM_CATEGORY.Torch:

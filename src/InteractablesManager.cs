@@ -107,7 +107,8 @@ public static class InteractablesManager
                 secondpos = position + door.door.modelDirection;
             }
 
-            door.secondPosition = secondPosition;
+            door.secondPosition = secondpos;
+            door.hasSecondVoxel = true;
 
             Door door2 = new Door();
             door2.firstPosition = secondpos;

@@ -11,10 +11,14 @@ namespace VoxelPlay {
         Torch,
         NonPlaceableItem,
         Tool,
-        Block,
         Utility,
         Ornament,
-        FoodMade
+        FoodMade,
+        /// <summary>
+        /// The placeable blocks: the hand shows a Block's faces (VoxelBlock, Player.SelectTool) and
+        /// PlaceItem places a Voxel, so they name one category.
+        /// </summary>
+        Block = Voxel
     }
 
 }

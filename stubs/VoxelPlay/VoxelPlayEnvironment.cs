@@ -246,11 +246,11 @@ namespace VoxelPlay {
 			if (chunk) StoreVoxel (chunk, voxelIndex, Voxel.Empty);
 		}
 
-		/// <summary>Turns the voxel by the rotation's quarter turns about the vertical axis.</summary>
+		/// <summary>Sets the voxel's turn about the vertical axis to the rotation's quarter turns.</summary>
 		public void VoxelRotate (VoxelChunk chunk, int voxelIndex, Vector3 rotation) {
 			if (!chunk) return;
 			Voxel voxel = chunk.voxels [voxelIndex];
-			voxel.rotation = (byte)((voxel.rotation + Mathf.RoundToInt (rotation.y / 90f)) & 3);
+			voxel.rotation = (byte)(Mathf.RoundToInt (rotation.y / 90f) & 3);
 			StoreVoxel (chunk, voxelIndex, voxel);
 		}
 

@@ -77,8 +77,11 @@ namespace VoxelPlay {
 			}
 
 			CharacterController player = env.characterController;
-			if (age >= PICKUP_DELAY && player && env.playerInventory != null &&
-			    (player.transform.position - p).sqrMagnitude <= PICKUP_DISTANCE * PICKUP_DISTANCE) {
+			if (age < PICKUP_DELAY || !player || env.playerInventory == null) return;
+			// Measured from the nearest point of the player's body, feet to head.
+			Vector3 body = player.transform.position;
+			body.y = Mathf.Clamp (p.y, body.y - player.height / 2, body.y + player.height / 2);
+			if ((body - p).sqrMagnitude <= PICKUP_DISTANCE * PICKUP_DISTANCE) {
 				quantity = env.playerInventory.AddItem (item, durability, quantity);
 				if (quantity <= 0) Destroy (gameObject);
 			}
