@@ -22,11 +22,11 @@ public class BlockTests
 
     static int RotationAt(int x, int y, int z) => Env.GetVoxel(new Vector3(x + 0.5f, y + 0.5f, z + 0.5f), false).rotation;
 
-    /// <summary>Puts the items in the inventory and selects their slot.</summary>
+    /// <summary>Puts the items in the inventory and taps their hotbar slot.</summary>
     static void Give(string id, int quantity, int durability = -1)
     {
         Player.AddItem(Host.items[id], durability < 0 ? Host.items[id].durability : durability, quantity);
-        Player.ChangeQuickAccessIndex(System.Array.FindIndex(Player.inventory, c => c.item == Host.items[id]));
+        Play.Run("tap Hotbar" + System.Array.FindIndex(Player.inventory, c => c.item == Host.items[id]));
     }
 
     static RecoverableVoxel[] Pickups => Object.FindObjectsOfType<RecoverableVoxel>();
@@ -62,7 +62,7 @@ public class BlockTests
         Play.Run("drag TouchPad 0 -400 0.5", "hold ActionButton 4");
         Assert.Equal("-", At(0, 9, 1));
         Play.Run("wait 3.5");
-        Assert.Equal("grass", Player.inventory[0].item.name);
+        Assert.Contains("Hotbar0: grass 1", Play.Run("show"));
         Assert.Empty(Pickups);
 
         Env.CreateRecoverableVoxel(new Vector3(0.5f, 10.5f, 0.5f), Host.items["dirt"], Color.white, quantity: 64 * 24);
@@ -123,7 +123,7 @@ public class BlockTests
         Assert.Equal(2 * 0.66667f, Player.GetDamage(BlockMaterial.Wood, ToolType.Pickaxe, out _), 3);
         Assert.Equal((int)ToolType.Pickaxe, Host.controller.animator.GetInteger("AnimEnum"));
 
-        Player.ChangeQuickAccessIndex(2);
+        Play.Run("tap Hotbar2");
         Assert.Equal(1, Player.GetDamage());
         Assert.Equal(0.66667f, Player.GetDamage(BlockMaterial.None, ToolType.Hand, out _), 3);
         Assert.Equal((int)ToolType.Hand, Host.controller.animator.GetInteger("AnimEnum"));
