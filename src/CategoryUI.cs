@@ -23,11 +23,16 @@ public class CategoryUI : MonoBehaviour
         for (int i = 0; i < cells.Length; i++)
         {
             cells[i] = Instantiate(cellPrefab, transform).GetComponent<InventoryCellUI>();
+            cells[i].name = name + i;
             cells[i].SetIndex(i);
             cells[i].SetDragability(false);
             cells[i].itemSelected += index => recipeClicked?.Invoke(index);
             cells[i].ChangeItem(cellsRecipe[i].GetResultItemIcon(), cellsRecipe[i].quantity, cellsRecipe[i].quantity > 1, 1);
+            // A recipe that costs nothing is open from the start.
+            if (cellsRecipe[i].cost <= 0) cellsRecipe[i].UnlockRecipe();
         }
+        // Paying for a recipe changes the points, so the states are redrawn then.
+        VoxelPlayEnvironment.instance.LevelPointsChanged += UpdateLevel;
         UpdateLevel();
     }
 
@@ -42,16 +47,21 @@ public class CategoryUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets every cell to what its recipe allows now, as the window opens.
+    /// Shows only the recipes that fit a grid of this side (smelting recipes have size 1) and sets
+    /// every cell to what its recipe allows now, as the window opens.
     /// </summary>
-    public void SelectSize()
+    public void SelectSize(int size = 1)
     {
+        for (int i = 0; i < cells.Length; i++)
+        {
+            cells[i].gameObject.SetActive(cellsRecipe[i].size <= size);
+        }
         UpdateLevel();
     }
 
     /// <summary>
     /// An unlocked recipe is Normal when the player has its ingredients, else NoRes. A locked one
-    /// is Upgradeable when UnlockRecipe would unlock it, else Locked.
+    /// is Upgradeable once the player's level reaches the recipe's, else Locked.
     /// </summary>
     public void UpdateLevel()
     {
@@ -65,7 +75,7 @@ public class CategoryUI : MonoBehaviour
             }
             else
             {
-                cells[i].ChangeState(recipe.cost <= 0 || (env.level >= recipe.level && env.levelPoints >= recipe.cost) ? CellState.Upgradeable : CellState.Locked);
+                cells[i].ChangeState(env.level >= recipe.level ? CellState.Upgradeable : CellState.Locked);
             }
         }
     }

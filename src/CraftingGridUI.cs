@@ -15,11 +15,84 @@ public class CraftingGridUI : MonoBehaviour
     public Canvas gridCanvas;
     public GridLayoutGroup gridLayout;
     public System.Action resultClicked;
+    public CategoryUI[] categories;
 
 
     int currentSize = 3;
+    CategoryUI selectedCategory;
+    int selectedIndex;
 
-    
+    /// <summary>
+    /// Wires this window to the crafting manager as SmeltingUI wires the furnace window, so the
+    /// manager must exist before Start runs.
+    /// </summary>
+    private void Start()
+    {
+        Crafting crafting = InteractablesManager.craftingManager;
+        crafting.openCrafting = OpenWindow;
+        crafting.updateCell = UpdateCell;
+        crafting.updateResultCell = UpdateResultCell;
+        resultClicked = crafting.GetResult;
+        InitializeCraftingGrid(currentSize);
+        foreach (CategoryUI category in categories)
+        {
+            category.recipeClicked = index => RecipeSelect(category, index);
+            category.AddCells();
+            crafting.UpdateCraftingAvailability += category.UpdateLevel;
+            VoxelPlayEnvironment.instance.NewLevel += category.UpdateLevel;
+        }
+        gridCanvas.enabled = false;
+    }
+
+    void OpenWindow(int size)
+    {
+        RedoPlacement(size);
+        InteractablesManager.craftingManager.OpenWindow(size);
+        foreach (CategoryUI category in categories)
+        {
+            category.SelectSize(size);
+        }
+    }
+
+    public void CloseWindow()
+    {
+        gridCanvas.enabled = false;
+        if (selectedCategory)
+        {
+            selectedCategory.SelectItem(selectedIndex, false);
+            selectedCategory = null;
+        }
+        InteractablesManager.craftingManager.OpenWindow(-1);
+        VoxelPlayEnvironment.instance.player.InventoryOpen(false);
+    }
+
+    /// <summary>
+    /// Highlights one recipe and hands it to the manager with the state its cell shows.
+    /// </summary>
+    void RecipeSelect(CategoryUI category, int index)
+    {
+        if (selectedCategory)
+        {
+            selectedCategory.SelectItem(selectedIndex, false);
+        }
+        selectedCategory = category;
+        selectedIndex = index;
+        category.SelectItem(index, true);
+        InteractablesManager.craftingManager.RecipeSelected(category.cellsRecipe[index], category.cells[index].state);
+    }
+
+    /// <summary>
+    /// Pays for the selected recipe with level points, as the furnace's button does, and shows it
+    /// again in its new state.
+    /// </summary>
+    public void UnlockRecipe()
+    {
+        if (selectedCategory)
+        {
+            selectedCategory.cellsRecipe[selectedIndex].UnlockRecipe();
+            RecipeSelect(selectedCategory, selectedIndex);
+        }
+    }
 
     public void InitializeCraftingGrid(int size)
     {

@@ -23,6 +23,7 @@ public class FuelInventoryUI : MonoBehaviour
         for (int i = 0; i < size; i++)
         {
             cells[i] = Instantiate(cellPrefab, transform).GetComponent<InventoryCellUI>();
+            cells[i].name = name + i;
             cells[i].SetIndex(i);
             cells[i].SetDragability(false);
             cells[i].itemSelected += index => cellClicked?.Invoke(index);

@@ -283,8 +283,9 @@ public class Smelting : MonoBehaviour
         if (currentFurnace == null)
             return;
         fuelUpdate?.Invoke(currentFurnace.fuel, currentFurnace.fuelQuantity);
-        // With no fuel this sends 0 rather than dividing by the durability of a missing item.
-        fuelLeftUpdate?.Invoke(currentFurnace.fuel == null ? 0f : currentFurnace.fuelLeft / currentFurnace.fuel.durability);
+        // The fuel left is a share of the lit unit's burn time, as in ProcessSmelting; before any
+        // unit was lit this sends 0.
+        fuelLeftUpdate?.Invoke(currentFurnace.fuelDurabity <= 0 ? 0f : currentFurnace.fuelLeft / currentFurnace.fuelDurabity);
         smeltingTimeUpdate?.Invoke(currentFurnace.timeTillSmelt);
         smeltingResult?.Invoke(currentFurnace.resultSlot, currentFurnace.resultQuantity);
         smeltingItemUpdate?.Invoke(currentFurnace.smeltingItem, currentFurnace.smeltingItemQuantity, CellState.Normal);
