@@ -111,10 +111,9 @@ public class Smelting : MonoBehaviour
 
             if (fuelIndex == -1)
             {
-                // AddItem returns the amount that did not fit. Only the part that fit is counted,
-                // and the rest is dropped at the player.
+                // AddItem counts the part that fit and returns the rest, which is dropped at the
+                // player.
                 int output = env.playerInventory.AddItem(currentFurnace.fuel, -1, quantity);
-                env.playerInventory.AddItemCount(currentFurnace.fuel.id, quantity - output);
                 if (output > 0)
                 {
                     env.CreateRecoverableVoxel(env.characterController.transform.position, currentFurnace.fuel, Color.white, 1f, output);
