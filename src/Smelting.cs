@@ -204,10 +204,11 @@ public class Smelting : MonoBehaviour
 
     public void SmeltingButtonClicked()
     {
-        if (currentFurnace == null)
+        // The window may show a recipe that RecipeSelected refused (furnace busy or result slot
+        // holding another item), so the furnace can have none. The first click on a locked recipe
+        // unlocks it, and a later click starts smelting.
+        if (currentFurnace == null || currentFurnace.recipe == null)
             return;
-        // Expects a recipe to be selected. The first click on a locked recipe unlocks it, and a
-        // later click starts smelting.
         if (currentFurnace.recipe.isUnlocked)
         {
             StartSmelting();

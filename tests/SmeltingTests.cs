@@ -100,7 +100,7 @@ public class SmeltingTests
     }
 
     [Fact]
-    public void FuelGoesBackToItsCellOrTheInventoryAndAnotherRecipeGivesTheOldInputBack()
+    public void FuelGoesBackToItsCellOrTheInventoryAnotherRecipeGivesTheOldInputBackAndARefusedOneStartsNothing()
     {
         Play.World();
         var player = Host.controller.player;
@@ -108,6 +108,7 @@ public class SmeltingTests
         player.AddItem(Host.items["log"], -1, 1);
         player.AddItem(Host.items["ore"], -1, 2);
         player.AddItem(Host.items["meat"], -1, 1);
+        Host.env.playerLevel.AddExperience(500);
         var smelting = InteractablesManager.smeltingManager;
         Open(First);
 
@@ -130,5 +131,10 @@ public class SmeltingTests
         Assert.True(Has("ore", 2));
         Assert.Null(smelting.currentFurnace.recipe);
         Assert.Contains("StartText: Locked", Play.Run("show"));
+
+        smelting.currentFurnace.SetResult(new InventoryItem(Host.items["iron"], 1));
+        Play.Run("tap Smelting1", "tap StartButton");
+        Assert.Null(smelting.currentFurnace.recipe);
+        Assert.Equal(2, Host.env.levelPoints);
     }
 }
