@@ -24,7 +24,6 @@ public static partial class Host
             cells[i] = Cell("CraftCell" + i, grid.gridLayout.transform, 240 + 60 * (i % 3), 360 - 60 * (i / 3));
         Set(grid, "cells", cells);
         Set(grid, "resultCell", Cell("CraftResult", w, 500, 300));
-        grid.cellPrefab = CellPrefab.gameObject;
         var lists = new[] { Category.Materials, Category.Building, Category.Tools };
         grid.categories = new CategoryUI[lists.Length];
         for (int i = 0; i < lists.Length; i++)

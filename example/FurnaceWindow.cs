@@ -19,7 +19,6 @@ public static partial class Host
         furnace.resultCell = Cell("FurnaceResult", w, 450, 325);
         furnace.smeltingProgress = Picture("SmeltingProgress", w, 0, 375, 325);
         furnace.fuelProgress = Picture("FuelProgress", w, 0, 300, 325);
-        furnace.cellPrefab = CellPrefab;
         furnace.category = Add<CategoryUI>(Node("Smelting", w, 800, 420), c =>
         {
             c.category = Category.Smelting;
