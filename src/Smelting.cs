@@ -111,10 +111,9 @@ public class Smelting : MonoBehaviour
 
             if (fuelIndex == -1)
             {
-                // AddItem returns the amount that did not fit. Only the part that fit is counted,
-                // and the rest is dropped at the player.
+                // AddItem counts the part that fit and returns the rest, which is dropped at the
+                // player.
                 int output = env.playerInventory.AddItem(currentFurnace.fuel, -1, quantity);
-                env.playerInventory.AddItemCount(currentFurnace.fuel.id, quantity - output);
                 if (output > 0)
                 {
                     env.CreateRecoverableVoxel(env.characterController.transform.position, currentFurnace.fuel, Color.white, 1f, output);
@@ -205,10 +204,11 @@ public class Smelting : MonoBehaviour
 
     public void SmeltingButtonClicked()
     {
-        if (currentFurnace == null)
+        // The window may show a recipe that RecipeSelected refused (furnace busy or result slot
+        // holding another item), so the furnace can have none. The first click on a locked recipe
+        // unlocks it, and a later click starts smelting.
+        if (currentFurnace == null || currentFurnace.recipe == null)
             return;
-        // Expects a recipe to be selected. The first click on a locked recipe unlocks it, and a
-        // later click starts smelting.
         if (currentFurnace.recipe.isUnlocked)
         {
             StartSmelting();
@@ -283,8 +283,9 @@ public class Smelting : MonoBehaviour
         if (currentFurnace == null)
             return;
         fuelUpdate?.Invoke(currentFurnace.fuel, currentFurnace.fuelQuantity);
-        // With no fuel this sends 0 rather than dividing by the durability of a missing item.
-        fuelLeftUpdate?.Invoke(currentFurnace.fuel == null ? 0f : currentFurnace.fuelLeft / currentFurnace.fuel.durability);
+        // The fuel left is a share of the lit unit's burn time, as in ProcessSmelting; before any
+        // unit was lit this sends 0.
+        fuelLeftUpdate?.Invoke(currentFurnace.fuelDurabity <= 0 ? 0f : currentFurnace.fuelLeft / currentFurnace.fuelDurabity);
         smeltingTimeUpdate?.Invoke(currentFurnace.timeTillSmelt);
         smeltingResult?.Invoke(currentFurnace.resultSlot, currentFurnace.resultQuantity);
         smeltingItemUpdate?.Invoke(currentFurnace.smeltingItem, currentFurnace.smeltingItemQuantity, CellState.Normal);
