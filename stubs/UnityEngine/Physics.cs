@@ -125,13 +125,12 @@ namespace UnityEngine
         {
             var start = transform.position;
             var flags = CollisionFlags.None;
-            var wasGrounded = isGrounded;
             foreach (var axis in new[] { Vector3.right, Vector3.forward })
             {
                 var step = axis * Vector3.Dot(motion, axis);
                 if (step.sqrMagnitude < 1e-12f) continue;
                 var share = Sweep(step);
-                if (share < 1 && wasGrounded)
+                if (share < 1)
                 {
                     for (float rise = 0.05f; rise <= stepOffset + 1e-4f; rise += 0.05f)
                         if (Free(Vector3.up * rise) && Free(Vector3.up * rise + step))
