@@ -229,7 +229,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 	}
 
 	void Update() {
-		if (player.GetHealth() == 0 || !characterController.enabled) return;
+		if (player.GetHealth() <= 0 || !characterController.enabled) return;
 		UpdateSubscription?.Invoke();
 		if (CrossPlatformInputManager.GetButtonDown("UsingMouse")) isUsingCamera = true;
 		if (CrossPlatformInputManager.GetButtonUp("UsingMouse")) isUsingCamera = false;
@@ -273,7 +273,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
     }
 
 	void FixedUpdate() {
-		if (player.GetHealth() == 0 || !characterController.enabled) return;
+		if (player.GetHealth() <= 0 || !characterController.enabled) return;
 		if (player.restoreHealth) {
 			player.RestoreHealth();
 		}

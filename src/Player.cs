@@ -530,7 +530,7 @@ public class Player : IInventory, IExperience, IDamageable
     /// </summary>
     public void AddExperience(int newExperience, int quantity = 1)
     {
-        VoxelPlayEnvironment.instance.experience += newExperience;
+        VoxelPlayEnvironment.instance.experience += newExperience * quantity;
         // levelList[level + 1] is the experience needed to reach the next level; for example, at
         // level 2 it takes 1500.
         if (level + 1 < levelList.Length && levelList[level + 1] <= VoxelPlayEnvironment.instance.experience)
@@ -645,7 +645,7 @@ public class Player : IInventory, IExperience, IDamageable
         file = path + "Mobs";
         if(File.Exists(file)) File.Delete(file);
 
-        file = path + "Doors";
+        file = path + "Door";
         if(File.Exists(file)) File.Delete(file);
     }
 
@@ -714,6 +714,7 @@ public class Player : IInventory, IExperience, IDamageable
                 if (br.BaseStream.Position != br.BaseStream.Length)
                 {
                     health = br.ReadInt32();
+                    restoreHealth = health < defaultHealth;
                     ChangeHealth?.Invoke(health);
                     timeSinceLastDamage = br.ReadSingle() + Time.time;
                     timeSinceLastRestore = br.ReadSingle() + Time.time;

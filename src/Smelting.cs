@@ -462,6 +462,7 @@ public class Smelting : MonoBehaviour
                     {
                         // The recipe is not stored. It is found again from the input item.
                         f.recipe = VoxelPlayEnvironment.instance.craftingRecipeBook.FindSmeltingRecipeByItem(f.smeltingItem);
+                        if (f.recipe) f.recipe.SetResult();
                     }
                     // One shared coroutine is started after all entries are read.
                     smeltingRunning = true;
