@@ -129,6 +129,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 
     void Awake() {
 	    InteractablesManager.Init();
+	    MobStarter.Init();
 	    // Awake caps the frame rate and scales the screen down to env.maxScreenWidth while keeping
 	    // the aspect ratio, e.g. 2400x1080 with a max of 1200 becomes 1200x540.
 	    Application.targetFrameRate = 30;

@@ -205,4 +205,17 @@ public static class MobStarter
             }
         }
     }
+
+    /// <summary>
+    /// Forgets the mobs, chunks and counts of an earlier world, since the statics outlive the scene;
+    /// the player's Awake calls it, as it does InteractablesManager.Init.
+    /// </summary>
+    public static void Init()
+    {
+        mobs = null;
+        paintedChunks = null;
+        aiStarted = false;
+        lastInd = 0;
+        neutralMobsCount = 0;
+    }
 }
