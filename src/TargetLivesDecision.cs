@@ -11,9 +11,8 @@ public class TargetLivesDecision : Decision
         {
             if(controller.chaseTarget == VoxelPlayEnvironment.instance.player.transform)
             {
-                // Either way, a live player target makes this return true.
-                VoxelPlayEnvironment.instance.player.player.GetHealth();
-                return true;
+                // A dead player is no longer a target.
+                return VoxelPlayEnvironment.instance.player.player.GetHealth() > 0;
             }
             else
             return true;

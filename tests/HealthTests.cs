@@ -22,6 +22,12 @@ public class HealthTests
         Assert.Equal(hurt + 1, Health(Play.Run("wait 4.5", "show")));
         Assert.Equal(hurt + 2, Health(Play.Run("wait 4", "show")));
 
+        var chaser = new GameObject("Chaser");
+        chaser.SetActive(false);
+        var mob = chaser.AddComponent<StateController>();
+        mob.chaseTarget = Host.controller.transform;
+        var lives = ScriptableObject.CreateInstance<TargetLivesDecision>();
+        Assert.True(lives.Decide(mob));
         var furnaces = InteractablesManager.smeltingManager;
         furnaces.OpenWindow(new Vector3(0, 10, 3));
         Host.controller.transform.position += new Vector3(3, 40, 0);
@@ -29,6 +35,7 @@ public class HealthTests
         Assert.Contains("[DeathScreen]", dead);
         Assert.Same(player.deathSound, player.audioSource.clip);
         Assert.Null(furnaces.currentFurnace);
+        Assert.False(lives.Decide(mob));
         var at = Host.controller.transform.position;
         Play.Run("drag Stick 60 0 1");
         Assert.Equal(at, Host.controller.transform.position);
