@@ -30,9 +30,11 @@ public class HealthTests
         Assert.True(lives.Decide(mob));
         var furnaces = InteractablesManager.smeltingManager;
         furnaces.OpenWindow(new Vector3(0, 10, 3));
+        Assert.Contains("[FurnaceWindow]", Play.Run("show"));
         Host.controller.transform.position += new Vector3(3, 40, 0);
         var dead = Play.Run("wait 4", "show");
         Assert.Contains("[DeathScreen]", dead);
+        Assert.DoesNotContain("[FurnaceWindow]", dead);
         Assert.Same(player.deathSound, player.audioSource.clip);
         Assert.Null(furnaces.currentFurnace);
         Assert.False(lives.Decide(mob));
