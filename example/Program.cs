@@ -203,6 +203,7 @@ public static partial class Host
                     s.AppendLine($"  {g.name}: {picture.texture.name}");
             }
         }
+        ShowMobs(s);
         var env = VoxelPlayEnvironment.instance;
         if (env && env.player)
         {

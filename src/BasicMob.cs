@@ -149,7 +149,7 @@ public class BasicMob : MonoBehaviour, IDamageable
         }
 
         // Experience is granted only when this hit killed the mob and the attacker is the player.
-        if (health <= 0 && attacker == VoxelPlayEnvironment.instance.player)
+        if (health <= 0 && attacker == VoxelPlayEnvironment.instance.player.transform)
         {
             VoxelPlayEnvironment.instance.playerLevel.AddExperience(experience);
         }
@@ -177,9 +177,21 @@ public class BasicMob : MonoBehaviour, IDamageable
         }
     }
 
+    /// <summary>
+    /// Capped at defaultHealth; a dead mob is not healed.
+    /// </summary>
     public void Heal(int heal)
     {
-
+        if (health > 0 && heal != 0)
+        {
+            health += heal;
+            if (health >= defaultHealth)
+                health = defaultHealth;
+            if (health <= 0)
+            {
+                Die();
+            }
+        }
     }
 
     public void Die()
@@ -313,7 +325,7 @@ public class BasicMob : MonoBehaviour, IDamageable
             bw.Write(id);
             bw.Write(health);
             SaveSystem.EncodeVector3Binary(bw, transform.position);
-            bw.Write(controller.chaseTarget == VoxelPlayEnvironment.instance.player);
+            bw.Write(controller.chaseTarget == VoxelPlayEnvironment.instance.player.transform);
         }
     }
 

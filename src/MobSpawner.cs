@@ -33,6 +33,22 @@ public class MobSpawner : MonoBehaviour
                 env = VoxelPlayEnvironment.instance;
             }
             queue = new List<MobSpawn>();
+            env.OnChunkAfterCreate += QueuePeacefulGroup;
+        }
+    }
+
+    /// <summary>
+    /// A new chunk that holds the ground of its middle column gets, once and with a chance of
+    /// spawnRate in 1000, a group of one of the peaceful mobs standing there.
+    /// </summary>
+    void QueuePeacefulGroup(VoxelChunk chunk)
+    {
+        MobBase mobBase = env.world.mobBase;
+        Vector3 pos = chunk.position;
+        pos.y = env.GetHeight(pos);
+        if (mobBase && Mathf.Abs(pos.y - chunk.position.y) < 8 && MobStarter.CheckChunkForMobSpawn(chunk.position) && Random.Range(0, 1000) < mobBase.spawnRate)
+        {
+            AddQueue(mobBase.peacefulMobs[Random.Range(0, mobBase.peacefulMobs.Count)], pos);
         }
     }
 

@@ -12,9 +12,12 @@ public class ShootArrow : ScriptableObject
     Projectile[] arrowPool;
     System.Collections.Generic.List<int> freeProjectiles;
 
+    /// <summary>
+    /// Builds the pool once per scene: arrows left from a scene that was unloaded are gone.
+    /// </summary>
     public void Init()
     {
-        if (arrowPool == null || arrowPool.Length == 0)
+        if (arrowPool == null || arrowPool.Length == 0 || !arrowPool[0])
         {
             // The pool is fixed at 10 arrows.
             arrowPool = new Projectile[10];
