@@ -37,6 +37,7 @@ public static partial class Host
         Screen.SetResolution(1200, 540, true);
         Screen.dpi = 400;
         Time.timeScale = 1;
+        UnityEngine.Random.InitState(0);
         quit = false;
         Application.quitting -= Quit;
         Application.quitting += Quit;

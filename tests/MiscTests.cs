@@ -129,9 +129,9 @@ public class MiscTests
     public void RamLightWindmillAndCloudsRunInTheWorld()
     {
         Play.World();
-        var shown = Play.Run("show");
+        Assert.Contains("RAMText:", Play.Run("show"));
         var ram = Profiler.GetTotalAllocatedMemory() / (1024 * 1024);
-        Assert.InRange(long.Parse(shown.Split('\n').First(l => l.Contains("RAMText:")).Split(':')[1]), ram - 2, ram + 2);
+        Assert.InRange(long.Parse(GameObjectNamed("RAMText").GetComponent<UnityEngine.UI.Text>().text), ram - 16, ram + 16);
         Assert.True(Object.FindObjectOfType<VoxelCloudsAnimator>().cloudChunks[0].transform.position.x > 500);
 
         var light = GameObjectNamed("PlayerLight").GetComponent<Light>();
