@@ -123,7 +123,8 @@ public static partial class Host
         foreach (var v in new[] { grass, dirt, stone, ore, log, planks, flower, table, furnace, chest, door, bed })
             Item(v.id, ITEM_CATEGORY.Voxel, v);
         items["log"].material = items["planks"].material = BlockMaterial.Wood;
-        items["log"].fireDurability = items["planks"].fireDurability = 4;
+        items["log"].fireDurability = 10;
+        items["planks"].fireDurability = 4;
         Item("torch", ITEM_CATEGORY.Torch, torch);
         var pickaxe = Item("pickaxe", ITEM_CATEGORY.Tool, maxQuantity: 1, durability: 20);
         pickaxe.tool = ToolType.Pickaxe;

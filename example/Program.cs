@@ -156,7 +156,7 @@ public static partial class Host
     {
         var go = Find(from);
         var target = to == "-" ? null : Find(to);
-        if (!go) return;
+        if (!go || (to != "-" && !target)) return;
         var data = Pointer(go);
         data.pointerDrag = go;
         Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
