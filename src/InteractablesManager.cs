@@ -306,8 +306,8 @@ public static class InteractablesManager
     }
 
     /// <summary>
-    /// Entries come back with only their positions, and chunk and index stay default until
-    /// RegisterDoor refreshes them. Add throws on a duplicate key.
+    /// Entries come back with their positions, and the chunk and voxel are found again from the
+    /// position. Add throws on a duplicate key.
     /// </summary>
     public static void LoadDoors(string path)
     {
@@ -324,6 +324,8 @@ public static class InteractablesManager
                     Door door = new Door();
                     door.firstPosition = SaveSystem.DecodeVector3Binary(br);
                     door.secondPosition = SaveSystem.DecodeVector3Binary(br);
+                    VoxelPlayEnvironment.instance.GetVoxelIndex(door.firstPosition, out door.chunk, out door.index);
+                    door.Init(true);
 
                     doorManager.Add(door.firstPosition, door);
                 }

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>Job 18: save, load and reset across two program runs on one data folder.</summary>
 public class SaveTests
 {
-    static readonly Vector3 FurnaceAt = new Vector3(0, 10, 3), ChestAt = new Vector3(2, 10, 3);
+    static readonly Vector3 FurnaceAt = new Vector3(0, 10, 3), ChestAt = new Vector3(2, 10, 3), Door = new Vector3(3.5f, 10.5f, 5.5f);
 
     [Fact]
     public void SavingAtThePauseMenuBringsTheWorldBackInTheNextRunAndResetStartsTheSlotFresh()
@@ -30,11 +30,16 @@ public class SaveTests
         smelting.CloseWindow();
         player.AddExperience(100000);
         player.Damage(4, Element.Normal);
+        env.VoxelPlace(Door, Host.voxels["door"]);
+        env.VoxelPlace(Door + Vector3.up, Host.voxels["door top"]);
+        env.GetVoxelIndex(Door, out var chunk, out int index);
+        env.GetVoxelIndex(Door + Vector3.up, out var chunk2, out int index2);
+        InteractablesManager.RegisterDoor(Door, chunk, index, Door + Vector3.up, chunk2, index2);
 
         var menu = Play.Run("wait 1", "key Escape", "tap SaveButton", "tap ExitButton", "tap World0", "show");
         Assert.Contains("ContinueButton", menu);
         var slot = Path.Combine(data, "VoxelPlay", "slot0");
-        foreach (var part in new[] { ".bytes", "Inv", "Exp" }) Assert.True(File.Exists(slot + part), part);
+        foreach (var part in new[] { ".bytes", "Inv", "Exp", "Door" }) Assert.True(File.Exists(slot + part), part);
 
         // The second program run on the same data folder.
         Host.Start(data);
@@ -56,8 +61,10 @@ public class SaveTests
         float progress = furnace.timeTillSmelt;
         Play.Run("wait 1");
         Assert.True(furnace.timeTillSmelt > progress);
+        // A loaded door opens both halves again.
+        InteractablesManager.Interact(VoxelType.Door, Door, 0);
+        Assert.Equal((1, 1), (env.GetVoxel(Door).rotation, env.GetVoxel(Door + Vector3.up).rotation));
 
-        File.WriteAllBytes(slot + "Door", new byte[4]);
         Play.Run("key Escape", "tap ResetButton");
         Assert.Empty(Directory.GetFiles(Path.Combine(data, "VoxelPlay")));
         Assert.Contains("  PlayButton", Play.Run("tap ExitButton", "tap World0", "show"));
