@@ -786,8 +786,10 @@ public class FPController : MonoBehaviour, IButtonPressing {
 						);
 						var model = player.inventory[player.quickAccessSelectedIndex].item.voxelType;
 						if (model.modelPieces.Length != 0) {
-							// The second piece goes on the cell checked above; both are registered so
-							// that breaking either removes both, and a door so that a tap opens both.
+							// The second piece goes beside the first as checked above, moved with it when
+							// it replaced flora; both are registered so that breaking either removes both,
+							// and a door so that a tap opens both.
+							pos2 += pos - Misc.RedoVoxelPosition(hitInfo.voxelCenter + hitInfo.normal);
 							env.VoxelPlace(pos2, model.modelPieces[0], false, orientation);
 							env.GetVoxelIndex(pos, out VoxelChunk chunk, out int index);
 							env.GetVoxelIndex(pos2, out VoxelChunk chunk2, out int index2);

@@ -189,6 +189,16 @@ public class BlockTests
     }
 
     [Fact]
+    public void ADoorPlacedOnFloraStandsInTheFlorasCellWithItsTopAbove()
+    {
+        Play.World();
+        Give("door", 1);
+        Env.VoxelPlace(new Vector3(0, 10, 1), Host.voxels["flower"]);
+        Play.Run("drag TouchPad 0 -800 0.5", "drag TouchPad 0 300 0.5", "tap ActionButton");
+        Assert.Equal(("door", "door top"), (At(0, 10, 1), At(0, 11, 1)));
+    }
+
+    [Fact]
     public void ADoorRegisteredWithoutItsPartnersPositionStillOpensAndGoesAsOne()
     {
         Play.World();
