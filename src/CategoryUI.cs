@@ -22,11 +22,7 @@ public class CategoryUI : MonoBehaviour
         cells = new InventoryCellUI[cellsRecipe.Count];
         for (int i = 0; i < cells.Length; i++)
         {
-            cells[i] = Instantiate(cellPrefab, transform).GetComponent<InventoryCellUI>();
-            cells[i].name = name + i;
-            cells[i].SetIndex(i);
-            cells[i].SetDragability(false);
-            cells[i].itemSelected += index => recipeClicked?.Invoke(index);
+            cells[i] = InventoryCellUI.Create(cellPrefab, transform, name, i, index => recipeClicked?.Invoke(index));
             cells[i].ChangeItem(cellsRecipe[i].GetResultItemIcon(), cellsRecipe[i].quantity, cellsRecipe[i].quantity > 1, 1);
             // A recipe that costs nothing is open from the start.
             if (cellsRecipe[i].cost <= 0) cellsRecipe[i].UnlockRecipe();

@@ -22,11 +22,7 @@ public class FuelInventoryUI : MonoBehaviour
         cells = new InventoryCellUI[size];
         for (int i = 0; i < size; i++)
         {
-            cells[i] = Instantiate(cellPrefab, transform).GetComponent<InventoryCellUI>();
-            cells[i].name = name + i;
-            cells[i].SetIndex(i);
-            cells[i].SetDragability(false);
-            cells[i].itemSelected += index => cellClicked?.Invoke(index);
+            cells[i] = InventoryCellUI.Create(cellPrefab, transform, name, i, index => cellClicked?.Invoke(index));
             cells[i].gameObject.SetActive(false);
         }
     }

@@ -33,6 +33,20 @@ public class InventoryCellUI : MonoBehaviour, IPointerClickHandler, IPointerDown
     bool IsChest => index >= InteractablesManager.chestManager.offset;
     int Slot => IsChest ? index - InteractablesManager.chestManager.offset : index;
 
+    /// <summary>
+    /// A list cell: a copy of the prefab under parent, named after the list and its index, that
+    /// cannot be dragged and reports its clicks.
+    /// </summary>
+    public static InventoryCellUI Create(GameObject prefab, Transform parent, string name, int index, Action<int> clicked)
+    {
+        InventoryCellUI cell = Instantiate(prefab, parent).GetComponent<InventoryCellUI>();
+        cell.name = name + index;
+        cell.SetIndex(index);
+        cell.SetDragability(false);
+        cell.itemSelected += clicked;
+        return cell;
+    }
+
     public void SetIndex(int index)
     {
         this.index = index;
