@@ -100,12 +100,17 @@ namespace UnityEngine
 
         static bool Live(Component c) => !c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled);
 
+        static void TryStart(Component c)
+        {
+            if (awake.Contains(c) && started.Add(c)) Send(c, "Start");
+        }
+
         static void Broadcast(string message)
         {
             foreach (var c in components.ToList())
-                if (Live(c) && Find(c.GetType(), message, 0) != null)
+                if (Find(c.GetType(), message, 0) != null && Live(c))
                 {
-                    if (awake.Contains(c) && started.Add(c)) Send(c, "Start");
+                    TryStart(c);
                     if (Live(c)) Send(c, message);
                 }
         }
@@ -113,7 +118,7 @@ namespace UnityEngine
         static void StartPending()
         {
             foreach (var c in components.ToList())
-                if (Live(c) && awake.Contains(c) && started.Add(c)) Send(c, "Start");
+                if (Live(c)) TryStart(c);
         }
 
         public static void Frame()
