@@ -101,11 +101,14 @@ namespace UnityEngine
 
         public override Bounds bounds => new Bounds(transform.position + center, new Vector3(radius * 2, height, radius * 2));
 
+        /// <summary>The solid colliders, gathered once per Move.</summary>
+        [NonSerialized] List<Collider> solids;
+
         bool Free(Vector3 offset)
         {
             var b = bounds;
             var skin = new Vector3(0.01f, 0.01f, 0.01f);
-            return !Physics.Solids(this).Any(c => c.OverlapsBox(b.min + offset + skin, b.max + offset - skin));
+            return !solids.Any(c => c.OverlapsBox(b.min + offset + skin, b.max + offset - skin));
         }
 
         /// <summary>The largest share of the motion that stays free, found by halving.</summary>
@@ -123,6 +126,7 @@ namespace UnityEngine
 
         public CollisionFlags Move(Vector3 motion)
         {
+            solids = Physics.Solids(this).ToList();
             var start = transform.position;
             var flags = CollisionFlags.None;
             foreach (var axis in new[] { Vector3.right, Vector3.forward })
