@@ -21,6 +21,7 @@ public static partial class Host
         var field = Add<InputField>(Node("NameField", canvas, 600, 450));
         menu.inputField = field;
         menu.textField = Label("NameText", field.transform, "");
+        field.textComponent = menu.textField;
 
         var popup = Node("Popup", canvas, 600, 270);
         popup.SetActive(false);

@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The host: it does Unity's part. It registers the Menu (0) and World (1) scenes, starts at the
-/// menu and plays one command a line: wait, tap, hold, drag, drop, key, show.
+/// menu and plays one command a line: wait, tap, hold, drag, drop, type, key, show.
 /// </summary>
 public static partial class Host
 {
@@ -68,6 +68,7 @@ public static partial class Host
             case "hold": Hold(p[1], F(2)); break;
             case "drag": Drag(p[1], new Vector2(F(2), F(3)), F(4)); break;
             case "drop": Drop(p[1], p[2]); break;
+            case "type": if (Find(p[1])?.GetComponent<InputField>() is InputField field) field.text = string.Join(" ", p.Skip(2)); break;
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1])); EngineLoop.Frame(); break;
             case "show": Console.Write(Show()); break;
             default: Console.WriteLine("unknown command: " + p[0]); break;

@@ -207,6 +207,9 @@ public class MobTests
         Assert.True(inView.Decide(c));
         zombie.transform.position = new Vector3(0.5f, 10, 13.5f);
         Assert.False(inView.Decide(c));
+        zombie.transform.position = new Vector3(7.5f, 10, 7.5f);
+        c.chaseTarget = null;
+        Assert.False(look.Decide(c));
         look.layers = LayerMask.GetMask("Monster");
         Assert.False(look.Decide(c));
 

@@ -61,6 +61,10 @@ public class StartTests
         Assert.True(Host.controller.characterController.isGrounded);
         Assert.Equal(env.GetHeight(Host.controller.transform.position) + 0.9f, Host.controller.transform.position.y, 1);
         Assert.Null(Object.FindObjectOfType<LevelLoading>());
+
+        Play.Menu();
+        Play.Run("type NameField castle", "tap NamedPlayButton", "wait 1");
+        Assert.Equal("castle", VoxelPlayEnvironment.instance.saveFilename);
     }
 
     [Fact]

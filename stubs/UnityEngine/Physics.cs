@@ -36,6 +36,9 @@ namespace UnityEngine
             return b.min.x < max.x && b.max.x > min.x && b.min.y < max.y && b.max.y > min.y && b.min.z < max.z && b.max.z > min.z;
         }
 
+        /// <summary>Does the point of this collider nearest to centre lie within radius?</summary>
+        public virtual bool OverlapsSphere(Vector3 centre, float radius) => Physics.InSphere(bounds, centre, radius);
+
         public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
@@ -211,10 +214,15 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) =>
+            All.Where(c => InMask(c, layerMask) && c.OverlapsSphere(position, radius)).ToArray();
+
+        /// <summary>Does the point of the box nearest to centre lie within radius?</summary>
+        internal static bool InSphere(Bounds box, Vector3 centre, float radius)
         {
-            var r = new Vector3(radius, radius, radius);
-            return All.Where(c => InMask(c, layerMask) && c.OverlapsBox(position - r, position + r)).ToArray();
+            var nearest = centre;
+            for (int i = 0; i < 3; i++) nearest[i] = Mathf.Clamp(centre[i], box.min[i], box.max[i]);
+            return (nearest - centre).sqrMagnitude <= radius * radius;
         }
 
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = DefaultRaycastLayers)

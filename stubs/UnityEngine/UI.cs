@@ -157,7 +157,20 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public string text { get; set; } = "";
+        string value = "";
+
+        public Text textComponent { get; set; }
+
+        /// <summary>Setting it shows it in textComponent, as Unity's does.</summary>
+        public string text
+        {
+            get => value;
+            set
+            {
+                this.value = value;
+                if (textComponent) textComponent.text = value;
+            }
+        }
     }
 
     public class GridLayoutGroup : UIBehaviour

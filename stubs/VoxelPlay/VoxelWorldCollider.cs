@@ -31,6 +31,14 @@ namespace VoxelPlay {
 			return false;
 		}
 
+		public override bool OverlapsSphere (Vector3 centre, float radius) {
+			for (int y = FastMath.FloorToInt (centre.y - radius); y <= FastMath.FloorToInt (centre.y + radius); y++)
+				for (int z = FastMath.FloorToInt (centre.z - radius); z <= FastMath.FloorToInt (centre.z + radius); z++)
+					for (int x = FastMath.FloorToInt (centre.x - radius); x <= FastMath.FloorToInt (centre.x + radius); x++)
+						if (IsSolid (env.GetVoxel (new Vector3 (x, y, z), false)) && Physics.InSphere (new Bounds (new Vector3 (x + 0.5f, y + 0.5f, z + 0.5f), Vector3.one), centre, radius)) return true;
+			return false;
+		}
+
 		public override bool Raycast (Ray ray, out RaycastHit hitInfo, float maxDistance) {
 			hitInfo = default;
 			if (!env.WalkRay (ray, maxDistance, IsSolid, out VoxelHitInfo hit)) return false;
