@@ -161,11 +161,11 @@ public class MiscTests
     }
 
     [Fact]
-    public void JsonObjectPrintsNestedValuesNullsAndEscapedStrings()
+    public void JsonObjectPrintsNestedObjectsNullsAndEscapedKeys()
     {
-        var inner = new JsonObject { { "level", new JsonValue(3) }, { "alive", new JsonValue(true) } };
-        var json = new JsonObject { { "name", new JsonValue("say \"hi\"\n\\") }, { "player", inner }, { "chest", null }, { "empty", new JsonObject() } };
-        Assert.Equal("{\"name\":\"say \\\"hi\\\"\\n\\\\\",\"player\":{\"level\":3,\"alive\":true},\"chest\":null,\"empty\":{}}", json.ToString());
+        var inner = new JsonObject { { "chest", null }, { "empty", new JsonObject() } };
+        var json = new JsonObject { { "say \"hi\"\n\\", inner }, { "none", null } };
+        Assert.Equal("{\"say \\\"hi\\\"\\n\\\\\":{\"chest\":null,\"empty\":{}},\"none\":null}", json.ToString());
     }
 
     static GameObject GameObjectNamed(string name) =>

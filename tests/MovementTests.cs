@@ -47,7 +47,7 @@ public class MovementTests
         start = At;
         Play.Run("drag Stick 0 60 1");
         var way = At - start;
-        Assert.Equal(yaw, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg, 0);
+        Assert.Equal(yaw, MathF.Atan2(way.x, way.z) * Mathf.Rad2Deg, 0);
 
         Play.Run("tap JumpButton", "wait 1");
         Assert.Contains(Me.GetComponent<AudioSource>().oneShots, c => c.name.EndsWith("landing"));

@@ -1,8 +1,6 @@
 // Stand-in for NiceJson's JsonNode (NiceJson): the base of every JSON node, which writes itself
-// as JSON text, with the null literal and string escaping that JsonObject uses, and a plain value
-// node (string, number or bool) to put in a JsonObject.
+// as JSON text, with the null literal and string escaping that JsonObject uses.
 using System;
-using System.Globalization;
 using System.Text;
 
 namespace NiceJson
@@ -39,22 +37,5 @@ namespace NiceJson
             }
             return result.ToString();
         }
-    }
-
-    /// <summary>A plain value: a string (quoted and escaped), a number or a bool.</summary>
-    [Serializable]
-    public class JsonValue : JsonNode
-    {
-        readonly object value;
-
-        public JsonValue(object value) => this.value = value;
-
-        public override string ToJsonString() => value switch
-        {
-            null => STRING_LITERAL_NULL,
-            string s => "\"" + EscapeString(s) + "\"",
-            bool b => b ? "true" : "false",
-            _ => Convert.ToString(value, CultureInfo.InvariantCulture)
-        };
     }
 }

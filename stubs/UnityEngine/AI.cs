@@ -40,13 +40,6 @@ namespace UnityEngine.AI
             velocity = Vector3.zero;
         }
 
-        public bool Warp(Vector3 position)
-        {
-            transform.position = position;
-            ResetPath();
-            return true;
-        }
-
         static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z);
 
         /// <summary>The surface under the point, looked for from a step above it; none inside a wall.</summary>

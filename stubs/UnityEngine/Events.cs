@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Events: UnityEvent and UnityEvent<T> with runtime listeners
-// (AddListener, RemoveListener, RemoveAllListeners, Invoke) and the UnityAction delegates.
+// (AddListener, Invoke) and the UnityAction delegates.
 // Listeners are not serialized, so a cloned GameObject starts with none.
 using System;
 using System.Collections.Generic;
@@ -17,8 +17,6 @@ namespace UnityEngine.Events
         List<UnityAction> Listeners => listeners ??= new List<UnityAction>();
 
         public void AddListener(UnityAction call) => Listeners.Add(call);
-        public void RemoveListener(UnityAction call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
 
         public void Invoke()
         {
@@ -35,8 +33,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> Listeners => listeners ??= new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => Listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
 
         public void Invoke(T0 arg0)
         {

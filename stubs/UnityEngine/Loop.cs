@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -292,13 +291,6 @@ namespace UnityEngine
         internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (original is ScriptableObject so)
-            {
-                var copy = (Object)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, map);
-                copy.name = so.name + "(Clone)";
-                return copy;
-            }
             var root = original as GameObject ?? ((Component)original).gameObject;
             var clone = CloneTree(root, map);
             clone.name = root.name + "(Clone)";
@@ -369,14 +361,6 @@ namespace UnityEngine
                 var copy = (IList)Activator.CreateInstance(type);
                 foreach (var item in list)
                     copy.Add(Copy(item, map, depth + 1, out var e) ? e : null);
-                result = copy;
-                return true;
-            }
-            if (v is IDictionary dict)
-            {
-                var copy = (IDictionary)Activator.CreateInstance(type, true);
-                foreach (DictionaryEntry entry in dict)
-                    copy[entry.Key] = Copy(entry.Value, map, depth + 1, out var e) ? e : null;
                 result = copy;
                 return true;
             }

@@ -66,12 +66,8 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
         public static void SetFloat(string key, float value) => Values[key] = value.ToString("R", CultureInfo.InvariantCulture);
-        public static void SetString(string key, string value) => Values[key] = value;
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteAll() => Values.Clear();
 
         public static void Save()
         {
@@ -91,22 +87,18 @@ namespace UnityEngine
         }
 
         public bool isDone => reply.IsCompletedSuccessfully && reply.Result.Status == System.Net.NetworkInformation.IPStatus.Success;
-        public int time => isDone ? (int)reply.Result.RoundtripTime : -1;
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { Escape }
 
     public static class Input
     {
         static readonly Dictionary<KeyCode, int> pressed = new Dictionary<KeyCode, int>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         /// <summary>The host's key press: GetKeyDown answers true during the next frame.</summary>
         public static void PressKey(KeyCode key) => pressed[key] = Time.frameCount + 1;
-        public static void SetAxis(string name, float value) => axes[name] = value;
 
         public static bool GetKeyDown(KeyCode key) => pressed.TryGetValue(key, out var f) && f == Time.frameCount;
-        public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
     }
 }
 
@@ -139,16 +131,12 @@ namespace UnityEngine.SceneManagement
         /// <summary>The host registers what each build index builds.</summary>
         public static void Register(int buildIndex, string name, Action build) => scenes[buildIndex] = (name, build);
 
-        public static Scene GetActiveScene() => active;
-
         /// <summary>Inside a frame the load happens at its end, as in Unity; otherwise at once.</summary>
         public static void LoadScene(int buildIndex)
         {
             if (EngineLoop.InFrame) pending = buildIndex;
             else Load(buildIndex);
         }
-
-        public static void LoadScene(string name) => LoadScene(scenes.First(s => s.Value.name == name).Key);
 
         static void Load(int index)
         {

@@ -34,8 +34,6 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         public static void UnRegisterVirtualAxis(string name) => axes.Remove(name);
         public static void UnRegisterVirtualButton(string name) => buttons.Remove(name);
-        public static bool AxisExists(string name) => axes.ContainsKey(name);
-        public static bool ButtonExists(string name) => buttons.ContainsKey(name);
 
         static VirtualAxis Axis(string name)
         {
@@ -50,13 +48,11 @@ namespace UnityStandardAssets.CrossPlatformInput
         }
 
         public static float GetAxis(string name) => Axis(name).GetValue;
-        public static float GetAxisRaw(string name) => Axis(name).GetValueRaw;
         public static bool GetButton(string name) => Button(name).GetButton;
         public static bool GetButtonDown(string name) => Button(name).GetButtonDown;
         public static bool GetButtonUp(string name) => Button(name).GetButtonUp;
         public static void SetButtonDown(string name) => Button(name).Pressed();
         public static void SetButtonUp(string name) => Button(name).Released();
-        public static void SetAxis(string name, float value) => Axis(name).Update(value);
 
         public static void SetVirtualMousePositionX(float f) => virtualMousePosition.x = f;
         public static void SetVirtualMousePositionY(float f) => virtualMousePosition.y = f;
@@ -75,10 +71,8 @@ namespace UnityStandardAssets.CrossPlatformInput
 
             public string name { get; }
             public float GetValue => value;
-            public float GetValueRaw => value;
 
             public void Update(float value) => this.value = value;
-            public void Remove() => UnRegisterVirtualAxis(name);
         }
 
         public class VirtualButton
@@ -110,8 +104,6 @@ namespace UnityStandardAssets.CrossPlatformInput
                 pressed = false;
                 releasedFrame = Time.frameCount;
             }
-
-            public void Remove() => UnRegisterVirtualButton(name);
         }
     }
 }

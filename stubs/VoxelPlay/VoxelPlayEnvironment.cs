@@ -219,11 +219,6 @@ namespace VoxelPlay {
 			return world != null ? world.groundLevel : 0;
 		}
 
-		public Vector3 GetVoxelPosition (VoxelChunk chunk, int voxelIndex) {
-			var key = ChunkKey (chunk);
-			return new Vector3 (key.x * CHUNK_SIZE + (voxelIndex & 15) + 0.5f, key.y * CHUNK_SIZE + (voxelIndex >> 8) + 0.5f, key.z * CHUNK_SIZE + ((voxelIndex >> 4) & 15) + 0.5f);
-		}
-
 		/// <summary>Writes the voxel and keeps it among the changes a save holds.</summary>
 		void StoreVoxel (VoxelChunk chunk, int voxelIndex, Voxel voxel) {
 			chunk.voxels [voxelIndex] = voxel;
