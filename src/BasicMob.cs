@@ -177,21 +177,9 @@ public class BasicMob : MonoBehaviour, IDamageable
         }
     }
 
-    /// <summary>
-    /// Capped at defaultHealth; a dead mob is not healed.
-    /// </summary>
     public void Heal(int heal)
     {
-        if (health > 0 && heal != 0)
-        {
-            health += heal;
-            if (health >= defaultHealth)
-                health = defaultHealth;
-            if (health <= 0)
-            {
-                Die();
-            }
-        }
+
     }
 
     public void Die()

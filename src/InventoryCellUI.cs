@@ -30,8 +30,15 @@ public class InventoryCellUI : MonoBehaviour, IPointerClickHandler, IPointerDown
     bool dragable = true;
     bool dragging;
 
-    bool IsChest => index >= InteractablesManager.chestManager.offset;
-    int Slot => IsChest ? index - InteractablesManager.chestManager.offset : index;
+    bool IsChest
+    {
+        get { return index >= InteractablesManager.chestManager.offset; }
+    }
+
+    int Slot
+    {
+        get { return IsChest ? index - InteractablesManager.chestManager.offset : index; }
+    }
 
     /// <summary>
     /// A list cell: a copy of the prefab under parent, named after the list and its index, that

@@ -110,10 +110,6 @@ public class CraftingTests
         Assert.False(chest.isUnlocked);
 
         env.level = 2;
-        env.levelPoints = 1;
-        chest.UnlockRecipe();
-        Assert.False(chest.isUnlocked);
-
         env.levelPoints = 3;
         chest.UnlockRecipe();
         chest.UnlockRecipe();

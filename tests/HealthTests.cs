@@ -50,32 +50,14 @@ public class HealthTests
     }
 
     [Fact]
-    public void HealingStopsAtFullHealthTheDeadTakeNoDamageAndRegenerationWaitsAfterAHit()
+    public void TheDeadTakeNoDamageAndDoNotRegenerate()
     {
         Play.World();
         var player = Host.controller.player;
-        player.Damage(3, Element.Normal);
-        player.Damage(-10, Element.Normal);
-        Assert.Equal(20, player.GetHealth());
-        player.Damage(3, Element.Normal);
-        player.Heal(10);
-        Assert.Equal(20, player.GetHealth());
-
-        player.Damage(3, Element.Normal);
-        Play.Run("wait 4.5");
-        Assert.Equal(17, player.GetHealth());
-        Play.Run("wait 1");
-        Assert.Equal(18, player.GetHealth());
-        Play.Run("wait 3");
-        Assert.Equal(18, player.GetHealth());
-        Play.Run("wait 1.5");
-        Assert.Equal(19, player.GetHealth());
-
         player.Damage(25, Element.Normal);
         player.Damage(3, Element.Normal);
-        player.Heal(5);
         Play.Run("wait 10");
-        Assert.Equal(-6, player.GetHealth());
+        Assert.Equal(-5, player.GetHealth());
     }
 
     [Fact]

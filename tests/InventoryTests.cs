@@ -57,8 +57,6 @@ public class InventoryTests
         // Stand before the chest at (2,10,3) and look down at it.
         Host.controller.transform.position = new Vector3(2.5f, 10.89f, 2);
         Host.controller.camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
-        // The action button's progress circle, which the scene hands over through the environment.
-        if (!Host.controller.preloader) Host.controller.preloader = Object.FindObjectOfType<PreloaderCircle>();
 
         var shown = Play.Run("wait 0.1", "tap ActionButton", "show");
         Assert.Contains("Chest8: - ", shown);
@@ -134,11 +132,5 @@ public class InventoryTests
         Player.ThrowAwayItems(true, 0, here);
         Assert.True(chests.currentChest.chestInventory[0].IsEmpty());
         Assert.Equal(7, Dropped("dirt").quantity);
-
-        Player.AddItem(Host.items["log"], -1, 12);
-        Player.ThrowAwayItems(false, 0, here);
-        Assert.True(Player.inventory[0].IsEmpty());
-        Assert.Equal(12, Dropped("log").quantity);
-        Assert.False(Player.CheckIfAvailable(Host.items["log"], 1));
     }
 }

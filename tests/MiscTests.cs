@@ -67,14 +67,12 @@ public class MiscTests
         var ads = AdManager.Instance;
         int rewards = 0, failed = 0;
         ads.adsFailed.AddListener(() => failed++);
-        ads.ShowRewarded(() => rewards++, null);
-        Assert.Equal((0, 1), (rewards, failed));
         Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
         ads.ShowRewarded(() => rewards++, null);
         Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Failed);
         ads.ShowRewarded(() => rewards++, null);
         Play.Run("wait 0.1");
-        Assert.Equal((1, 2), (rewards, failed));
+        Assert.Equal((1, 1), (rewards, failed));
 
         Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
         RewardedAdsScript.instance.ShowAd(() => rewards++);

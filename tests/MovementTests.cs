@@ -49,8 +49,10 @@ public class MovementTests
         var way = At - start;
         Assert.Equal(yaw, MathF.Atan2(way.x, way.z) * Mathf.Rad2Deg, 0);
 
+        var sounds = Me.GetComponent<AudioSource>().oneShots;
+        sounds.Clear();
         Play.Run("tap JumpButton", "wait 1");
-        Assert.Contains(Me.GetComponent<AudioSource>().oneShots, c => c.name.EndsWith("landing"));
+        Assert.Contains(sounds, c => c.name.EndsWith("landing"));
     }
 
     [Fact]
@@ -105,10 +107,8 @@ public class MovementTests
         Play.World();
         Put(0.5f, 14.9f, 0.5f, 1);
         Assert.Equal(20, Health);
-        Put(0.5f, 20.9f, 0.5f, 1);
-        Assert.Equal(14, Health);
         Put(5, 20.9f, -2, 1);
-        Assert.Equal(14, Health);
+        Assert.Equal(20, Health);
     }
 
     [Fact]

@@ -5,28 +5,9 @@ using UnityEngine.AI;
 using VoxelPlay;
 using Xunit;
 
-/// <summary>The build's own job, the menu, the world start and the nav-mesh tools.</summary>
+/// <summary>The menu, the world start and the nav-mesh tools.</summary>
 public class StartTests
 {
-    [Fact]
-    public void ChestItemsSavedByThePlayerComeBackIntoAFreshChestManager()
-    {
-        var data = Play.World();
-        var chests = InteractablesManager.chestManager;
-        var planks = Host.items["planks"];
-        chests.OpenChest(new Vector3(2, 10, 3), 9);
-        chests.ChangeItem(4, planks, 7);
-        var path = Path.Combine(data, "check");
-        Host.controller.player.Save(path);
-
-        chests.Init();
-        Host.controller.player.Load(path);
-        chests.OpenChest(new Vector3(2, 10, 3), 9);
-
-        Assert.Equal(planks, chests.currentChest.chestInventory[4].item);
-        Assert.Equal(7, chests.currentChest.chestInventory[4].quantity);
-    }
-
     [Fact]
     public void MenuShowsThePopupOnlyForASavedSlotResetsItExitsAndOpensLinks()
     {

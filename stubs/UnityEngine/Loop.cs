@@ -228,8 +228,8 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine only) =>
-            coroutines.RemoveAll(co => co.owner == (object)owner && (only == null || co == only));
+        internal static void StopCoroutines(MonoBehaviour owner) =>
+            coroutines.RemoveAll(co => co.owner == (object)owner);
 
         internal static void Invoke(MonoBehaviour target, string method, float delay) => invokes.Add((target, method, Time.time + delay));
         internal static void CancelInvoke(MonoBehaviour target) => invokes.RemoveAll(i => i.target == (object)target);
@@ -267,7 +267,7 @@ namespace UnityEngine
             started.Remove(c);
             if (c is MonoBehaviour m)
             {
-                StopCoroutines(m, null);
+                StopCoroutines(m);
                 CancelInvoke(m);
             }
             if (!(c is Transform)) c.gameObject.components.Remove(c);

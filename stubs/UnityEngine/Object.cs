@@ -275,7 +275,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) =>
             StartCoroutine((IEnumerator)EngineLoop.Find(GetType(), methodName, 0).Invoke(this, null));
 
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
+        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
         public void Invoke(string methodName, float time) => EngineLoop.Invoke(this, methodName, time);
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public class Collider : Component
@@ -75,29 +74,12 @@ namespace UnityEngine
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * radius * 2 * transform.lossyScale.x);
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public float height = 2;
-        public override Bounds bounds =>
-            new Bounds(transform.TransformPoint(center), Vector3.Scale(new Vector3(radius * 2, height, radius * 2), transform.lossyScale));
-    }
-
     public class CharacterController : Collider
     {
         public Vector3 center;
         public float radius = 0.5f;
         public float height = 2;
         public float stepOffset = 0.3f;
-        public float slopeLimit = 45;
         public bool isGrounded { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
         public Vector3 velocity { get; private set; }

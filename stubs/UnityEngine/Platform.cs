@@ -104,17 +104,10 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public int buildIndex;
-        public string name;
-    }
-
     public static class SceneManager
     {
         static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
         static int? pending;
-        static Scene active;
 
         static SceneManager()
         {
@@ -141,7 +134,6 @@ namespace UnityEngine.SceneManagement
         static void Load(int index)
         {
             EngineLoop.UnloadScene();
-            active = new Scene { buildIndex = index, name = scenes[index].name };
             scenes[index].build();
         }
     }

@@ -19,8 +19,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
 
         public virtual void SetMaterialDirty() { }
         public virtual void SetVerticesDirty() { }

@@ -60,7 +60,7 @@ namespace VoxelPlay {
 		/// <summary>Seconds from the drop until it vanishes.</summary>
 		public float lifeTime = 60f;
 
-		/// <summary>Longer than a thrown-away item lives (2.5 s), so the thrower does not catch it again.</summary>
+		/// <summary>Seconds a dropped item waits before it can be collected.</summary>
 		public const float PICKUP_DELAY = 3f;
 		public const float PICKUP_DISTANCE = 1.5f;
 		const float FALL_SPEED = 5f;
