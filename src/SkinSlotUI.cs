@@ -38,7 +38,8 @@ public class SkinSlotUI: MonoBehaviour, IPointerClickHandler
     {
         skinImage.texture = skinTexture;
         // A cost of zero or less means the skin is free, so the cost badge is hidden and the
-        // unlocked check shown.
+        // unlocked check shown. A positive cost locks the slot.
+        isLocked = cost > 0;
         if (cost > 0)
         {
             adCostText.text = cost.ToString();

@@ -39,12 +39,14 @@ public class UpdateSetting : MonoBehaviour
                 slider.value /= 20; 
                 PlayerPrefs.SetFloat(settingName, slider.value);
             }
+            slider.onValueChanged.RemoveListener(OnValueChange);
             slider.onValueChanged.AddListener(OnValueChange);
         }
         if (toggle)
         {
             // A toggle with no saved value defaults to on.
             toggle.isOn = PlayerPrefs.GetInt(settingName,1)>0;
+            toggle.onValueChanged.RemoveListener(OnValueChange);
             toggle.onValueChanged.AddListener(OnValueChange);
         }
     }

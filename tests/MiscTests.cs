@@ -51,7 +51,6 @@ public class MiscTests
         Assert.Contains("AdText: Ad skipped", Play.Run("tap AdOkButton", "tap AdButton", "show"));
 
         Advertisement.SetReadyForTest("video", ShowResult.Finished);
-        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
         Play.Run("tap AdOkButton", "tap QuitButton");
         Assert.False(Host.quit);
         Assert.False(Advertisement.IsReady());
@@ -79,6 +78,7 @@ public class MiscTests
         Assert.Equal(2, rewards);
         Assert.Null(RewardedAdsScript.instance.adsFinished);
 
+        Assert.False(ads.ShowFull());
         Advertisement.SetReadyForTest("video", ShowResult.Finished);
         Assert.True(ads.ShowFull());
         Advertisement.SetReadyForTest("video", ShowResult.Finished);
@@ -107,13 +107,15 @@ public class MiscTests
         slot.skinClicked += () => clicks++;
         var shown = Play.Run("tap SkinBackground", "show");
         Assert.Equal(1, clicks);
-        Assert.Contains("SkinBackground: selected background", shown);
+        Assert.Contains("SkinBackground: selected locked background", shown);
         Assert.Contains("AdCostText: 2", shown);
         Assert.DoesNotContain("UnlockedCheck", shown);
 
         slot.SetNewCost(1);
         Assert.Contains("AdCostText: 1", Play.Run("show"));
         slot.SetNewCost(0);
+        slot.UnlockSlot(false);
+        slot.SelectSlot(true);
         shown = Play.Run("show");
         Assert.DoesNotContain("AdCostText", shown);
         Assert.Contains("UnlockedCheck: selected check", shown);

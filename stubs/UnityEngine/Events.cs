@@ -34,6 +34,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => Listeners.Add(call);
 
+        public void RemoveListener(UnityAction<T0> call) => Listeners.Remove(call);
+
         public void Invoke(T0 arg0)
         {
             foreach (var call in Listeners.ToArray())

@@ -134,7 +134,7 @@ namespace CyneVik.Ads
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public void ShowRewarded(MyCallbackDeligate _rewardedFinishedCallback = null, MyCallbackDeligate _rewardedCanceledCallback = null)

@@ -96,9 +96,8 @@ namespace CyneVik.Ads
 
         IEnumerator ShowUnityAdCoroutine(string adTypeId)
         {
-            // Polls every half second until the rewardedVideo placement is ready, whatever
-            // adTypeId is.
-            while (!HasUnityRewardedVideo())
+            // Polls every half second until the adTypeId placement is ready.
+            while (!(Advertisement.isInitialized && Advertisement.IsReady(adTypeId)))
             {
                 yield return new WaitForSeconds(0.5f);
             }
