@@ -117,6 +117,7 @@ public static partial class Host
         var bed = Voxel("bed", RenderType.Custom, 2, type: VoxelType.Bed);
         bed.modelPieces = new[] { bedHead };
         bed.modelDirection = Vector3.forward;
+        bed.placeFacingPlayer = true;
         bedHead.canBeCollected = false;
         var torch = Voxel("torch", RenderType.CutoutCross, 1);
 

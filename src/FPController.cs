@@ -285,18 +285,18 @@ public class FPController : MonoBehaviour, IButtonPressing {
 		}
 
 		// While standing still the water state is polled at most every 0.5 s instead of every
-		// physics step; leaving water resets both drowning timers to -1.
+		// physics step; leaving water, standing or moving, resets both drowning timers to -1.
 		if (!positionChanged && Time.time >= timeSinceSwimUpdate) {
 			Swim();
-			if (headInWater) {
-				if (player.timeInWater < 0) {
-					player.timeInWater = 0;
-				}
+		}
+		if (headInWater) {
+			if (player.timeInWater < 0) {
+				player.timeInWater = 0;
 			}
-			else {
-				player.timeInWater = -1f;
-				player.timeTillNextDrownDamage = -1;
-			}
+		}
+		else {
+			player.timeInWater = -1f;
+			player.timeTillNextDrownDamage = -1;
 		}
 
 		// Work that depends on position is only redone when the player moved or turned.
@@ -415,7 +415,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 
 
 		// Hitting a ceiling ends the jump at once, so the player does not stick to it.
-		if (collisionFlags == CollisionFlags.Above) {
+		if ((collisionFlags & CollisionFlags.Above) != 0) {
 			jumpAcceleration = 0;
 		}
 	}
@@ -642,6 +642,8 @@ public class FPController : MonoBehaviour, IButtonPressing {
 				}
 
 				InteractablesManager.DestroyVoxel(vd.type, voxelPosition);
+				// A broken torch no longer keeps blocks out of its cell.
+				InteractablesManager.RemoveDynamicItem(voxelPosition);
 				if (vd.modelPieces.Length != 0) {
 					InteractablesManager.DestroyVoxel(voxelPosition); 	
 				} else if (vd.renderType == RenderType.Custom || vd.renderType == RenderType.CustomRotate) {
@@ -728,11 +730,12 @@ public class FPController : MonoBehaviour, IButtonPressing {
 			    player.inventory[player.quickAccessSelectedIndex].item.category == ITEM_CATEGORY.Voxel) {
 				if (player.inventory[player.quickAccessSelectedIndex].item.voxelType.modelPieces.Length != 0) {
 					var y = cameraTransform.rotation.eulerAngles.y;
-					// The camera yaw is snapped to 0, 90, 180 or 270 so a multi-part model's extra
-					// cell can be checked for free space before placing.
-					if (y >= 315) {
+					// The camera yaw is snapped to 0, 90, 180 or 270, in the same sectors as the
+					// orientation below, so a multi-part model's extra cell can be checked for free
+					// space before placing.
+					if (y <= 45 || y >= 315) {
 						y = 0;
-					} else y = (int) y / 90;
+					} else y = (int) (y - 45) / 90 + 1;
 
 					y *= 90;
 					pos2 = Misc.RotatePointAroundPivot(pos + player.inventory[player.quickAccessSelectedIndex].item.voxelType.modelDirection, pos, y);
@@ -805,6 +808,10 @@ public class FPController : MonoBehaviour, IButtonPressing {
 								.quickAccessSelectedIndex].item.voxelType, false, 0, hitInfo.normal == Vector3.up
 							);
 							InteractablesManager.AddDynamicItem(hitInfo.voxelCenter + hitInfo.normal);
+						}
+						else {
+							// No torch is placed, so none is used and no experience is given.
+							return;
 						}
 
 						break;

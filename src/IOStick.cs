@@ -205,12 +205,7 @@ public class IOStick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, ID
         //swipe logic
         if ((Time.time - pressTime) <= 0.3f)
         {
-            Vector2 dif;
-            if (hideOnUp)
-                dif = data.position;
-            else
-                dif = (Vector2)stickBaseTransform.position;
-            dif = dif - data.pressPosition;
+            Vector2 dif = data.position - data.pressPosition;
             // Dividing by width keeps the threshold independent of resolution; 0.02 is about 22 px
             // on a 1080-wide screen.
             dif = dif / Screen.width;//Use /Screen.height if you need to check height DPI;

@@ -56,9 +56,8 @@ public static class InteractablesManager
 
             if (doorManager[position].hasSecondVoxel)
             {
-                // The indexer throws if the partner's key is absent; the null check only covers a
-                // key that maps to null.
-                if (doorManager[doorManager[position].secondPosition] != null)
+                // A partner whose entry was removed or never registered is skipped.
+                if (doorManager.ContainsKey(doorManager[position].secondPosition))
                 {
                     doorManager[doorManager[position].secondPosition].ToggleOpen(doorManager[position].index == 0);
                 }
@@ -92,7 +91,7 @@ public static class InteractablesManager
         // Init reads the voxel type from chunk, so chunk and index must be set before this call.
         door.Init(false);
 
-        if (door.door.modelPieces.Length != 0 && voxelIndex >= 0)
+        if (voxelIndex >= 0 && door.door.modelPieces.Length != 0)
         {
             Vector3 secondpos;
 
@@ -225,7 +224,7 @@ public static class InteractablesManager
         {
             if (chunk && chunk.voxels[index].type.modelPieces.Length != 0 && secondposition == Vector3.zero)
             {
-                Vector3 secondpiece = position + chunk.voxels[index].type.modelDirection;
+                Vector3 secondpiece = voxelPosition + chunk.voxels[index].type.modelDirection;
 
                 placeholderItems.Add(voxelPosition, new DynamicVoxel(chunk, index, secondpiece));
             }
@@ -285,8 +284,8 @@ public static class InteractablesManager
     }
 
     /// <summary>
-    /// Format is an int count followed by two Vector3 per entry. Nothing is written when there are
-    /// no doors.
+    /// Format is an int count followed by two Vector3 per entry. With no doors the file of an
+    /// earlier save is deleted.
     /// </summary>
     public static void SaveDoors(string path)
     {
@@ -302,6 +301,10 @@ public static class InteractablesManager
                     SaveSystem.EncodeVector3Binary(bw, door.Value.secondPosition);
                 }
             }
+        }
+        else
+        {
+            File.Delete(path + "Door");
         }
     }
 

@@ -34,7 +34,7 @@ public class UnderWaterShow : MonoBehaviour
         env = VoxelPlayEnvironment.instance;
         camera = Camera.main;
         standardFarClipPlane = camera.farClipPlane;
-        standardFogDistance = camera.farClipPlane;
+        standardFogDistance = env.fogDistance;
 
         // Adjust size of quad so that it covers entire view frustrum
         float h = Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
@@ -173,5 +173,8 @@ public class UnderWaterShow : MonoBehaviour
     public void SetWaterLevel()
     {
         underWaterMat.SetFloat("_WaterLevel", 0);
+        env.fogDistance = standardFogDistance;
+        env.UpdateFogMaterialProperties();
+        camera.farClipPlane = standardFarClipPlane;
     }
 }

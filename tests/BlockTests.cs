@@ -105,6 +105,14 @@ public class BlockTests
         Play.Run("tap ActionButton");
         Assert.Equal("torch", At(0, 11, 1));
         Assert.Equal(1, Player.inventory[1].quantity);
+        // Once the torch is broken its cell takes a block again.
+        Play.Run("hold ActionButton 3", "tap Hotbar0", "tap ActionButton");
+        Assert.Equal("dirt", At(0, 11, 1));
+        // Under water the cell is not empty: no torch, none used, no XP.
+        var xp = Env.experience;
+        Host.controller.transform.position = new Vector3(5, 7.9f, -2);
+        Play.Run("tap Hotbar1", "wait 0.5", "drag TouchPad 0 -400 0.5", "tap ActionButton");
+        Assert.Equal((1, xp), (Player.inventory[1].quantity, Env.experience));
     }
 
     [Fact]
@@ -186,6 +194,10 @@ public class BlockTests
         Assert.InRange(Player.spawnPoint.y, 10, 11);
         Play.Run("hold ActionButton 4");
         Assert.Equal("-", At(0, 10, 2));
+        // Facing 60 degrees, nearer +x than +z, the bed and its head turn to +x.
+        Give("bed", 1);
+        Play.Run("drag TouchPad 390 0 0.5", "tap ActionButton");
+        Assert.Equal(("bed head", 0), (At(2, 10, 0), RotationAt(2, 10, 0)));
     }
 
     [Fact]
@@ -214,5 +226,18 @@ public class BlockTests
         InteractablesManager.DestroyVoxel(VoxelType.Door, bottom);
         InteractablesManager.OpenDoor(top);
         Assert.Equal(1, RotationAt(0, 11, 1));
+
+        // Registered first with no voxel index, then with a partner whose entry goes: the half opens alone.
+        InteractablesManager.RegisterDoor(bottom, chunk, -1, top, chunk2, index2);
+        InteractablesManager.RegisterDoor(bottom, chunk, index, top, null, -1);
+        InteractablesManager.DestroyVoxel(VoxelType.Door, top);
+        InteractablesManager.OpenDoor(bottom);
+        InteractablesManager.OpenDoor(bottom);
+        Assert.Equal(0, RotationAt(0, 10, 1));
+        // Pieces recorded from a point off the cell's centre go as one.
+        InteractablesManager.AddVoxel(bottom - new Vector3(0.4f, 0.3f, 0.2f), chunk, index, Vector3.zero);
+        InteractablesManager.AddVoxel(top, chunk2, index2, bottom);
+        InteractablesManager.DestroyVoxel(bottom);
+        Assert.Equal(("-", "-"), (At(0, 10, 1), At(0, 11, 1)));
     }
 }

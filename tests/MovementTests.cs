@@ -123,6 +123,9 @@ public class MovementTests
         Assert.True(Health < 20);
         Assert.True(Me.underWaterShow.underWaterMat.GetFloat("_WaterLevel") > 9);
         Assert.Equal(20, VoxelPlay.VoxelPlayEnvironment.instance.fogDistance);
+        // Set down on land, as a respawn does, the view clears.
+        Put(0.5f, 10.9f, 0.5f);
+        Assert.Equal(100, VoxelPlay.VoxelPlayEnvironment.instance.fogDistance);
     }
 
     [Fact]
@@ -133,11 +136,17 @@ public class MovementTests
         // Looking up, the stick swims up along the view and over the edge at z 0.
         Play.Run("drag TouchPad 0 300 0.5", "drag Stick 0 400 2", "wait 1");
         Assert.Equal(10.9f, At.y, 1);
+        Assert.Equal(100, VoxelPlay.VoxelPlayEnvironment.instance.fogDistance);
         Put(5, 7.9f, -2, 3.5f);
         Assert.Equal(20, Health);
         // Standing still, the head is found under water within 0.5 s.
         Play.Run("wait 3");
         Assert.True(Health < 20);
+        // Out and straight back in, never standing still.
+        Play.Run("drag Stick 0 400 2");
+        var health = Health;
+        Put(5, 7.9f, -2, 3.5f);
+        Assert.Equal(health, Health);
     }
 
     [Fact]
@@ -169,6 +178,8 @@ public class MovementTests
 
         Play.Run("tap Stick");
         Assert.True(CrossPlatformInputManager.GetButtonUp("PressStick"));
+        Play.Run("drag Stick 100 0 0.2");
+        Assert.True(CrossPlatformInputManager.GetButtonUp("SwipeStick"));
         // 35 mm at the stored ratio 1, from a 100 px base: 3500 / (100 * 25.4 / dpi) px.
         Assert.Equal(3500 / (100 * 25.4f / Screen.dpi), Host.Find("StickBase").GetComponent<RectTransform>().sizeDelta.x, 0);
         Play.Run("drag TouchPad 200 0 0.2");
