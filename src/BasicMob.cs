@@ -120,8 +120,9 @@ public class BasicMob : MonoBehaviour, IDamageable
 
                 if (rigidbody)
                 {
-                    // Sun damage skips knockback and flash.
-                    if (damageElement != Element.Sun)
+                    // Sun damage skips knockback and flash, as does a hit (fall damage included)
+                    // while a knockback runs: only then is the body not kinematic.
+                    if (damageElement != Element.Sun && rigidbody.isKinematic)
                     {
                         StartCoroutine(HitLand());
                         StartCoroutine(FlashMob());
@@ -253,7 +254,7 @@ public class BasicMob : MonoBehaviour, IDamageable
 
     /// <summary>
     /// Knockback lets physics move the mob until the y change between frames drops below 0.0001,
-    /// then restores kinematic mode and the AI.
+    /// then restores kinematic mode and, if the mob still lives, the AI.
     /// </summary>
     IEnumerator HitLand()
     {
@@ -285,7 +286,9 @@ public class BasicMob : MonoBehaviour, IDamageable
 
         rigidbody.isKinematic = true;
 
-        controller.RestartAI();
+        // A mob that died meanwhile keeps its AI stopped.
+        if (health > 0)
+            controller.RestartAI();
     }
 
     public virtual void DoStuff()

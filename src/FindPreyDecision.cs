@@ -19,9 +19,9 @@ public class FindPreyDecision : Decision
         // buffer, which the other look decisions also fill.
         int n = Physics.OverlapSphereNonAlloc(controller.eyes.position, controller.mob.lookSphereCastRadius, controller.colliders, LayerMask.GetMask("Mob"));
 
-        // Takes the first collider carrying tagString that is not this mob's own collider and
-        // makes it the chase target.
-        for(int i = 0; i < controller.colliders.Length; i++)
+        // Takes the first of the n colliders just found that carries tagString and is not this
+        // mob's own collider, and makes it the chase target.
+        for(int i = 0; i < n; i++)
         {
             if(controller.colliders[i] != null)
             if (controller.colliders[i].CompareTag(tagString))

@@ -32,5 +32,10 @@ public class HostileMob : BasicMob
                 }
             }
         }
+        else
+        {
+            // Outside daylight the timer is disarmed, so the next daylight arms it first again.
+            timeDamage = -1f;
+        }
     }
 }

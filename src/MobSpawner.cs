@@ -46,7 +46,7 @@ public class MobSpawner : MonoBehaviour
         MobBase mobBase = env.world.mobBase;
         Vector3 pos = chunk.position;
         pos.y = env.GetHeight(pos);
-        if (mobBase && Mathf.Abs(pos.y - chunk.position.y) < 8 && MobStarter.CheckChunkForMobSpawn(chunk.position) && Random.Range(0, 1000) < mobBase.spawnRate)
+        if (mobBase && mobBase.peacefulMobs.Count > 0 && Mathf.Abs(pos.y - chunk.position.y) < 8 && MobStarter.CheckChunkForMobSpawn(chunk.position) && Random.Range(0, 1000) < mobBase.spawnRate)
         {
             AddQueue(mobBase.peacefulMobs[Random.Range(0, mobBase.peacefulMobs.Count)], pos);
         }
@@ -62,7 +62,7 @@ public class MobSpawner : MonoBehaviour
                 // Monsters spawn only outside the daytime window set by minTime and maxTime.
                 if (!(env.currentTime > minTime && env.currentTime < maxTime))
                 {
-                    if (env.world.mobBase && Time.time >= timer)
+                    if (env.world.mobBase && env.world.mobBase.monsterMobs.Count > 0 && Time.time >= timer)
                     {
                         int r = Random.Range(0, env.world.mobBase.monsterMobs.Count);
                         // A neutral pick is skipped once the neutral cap is reached, and the timer
@@ -100,8 +100,10 @@ public class MobSpawner : MonoBehaviour
 
     public void AddQueue(MobSpawnRates mob, Vector3 pos)
     {
-        // maxRate is made inclusive. With minRate 2 and maxRate 4, the group holds 2 to 4 mobs.
+        // maxRate is made inclusive. With minRate 2 and maxRate 4, the group holds 2 to 4 mobs. An
+        // empty group is not queued, since it would stay at the head and block the later ones.
         int num = Random.Range(mob.minRate, mob.maxRate + 1);
-        queue.Add(new MobSpawn(mob.mob, num, pos));
+        if (num > 0)
+            queue.Add(new MobSpawn(mob.mob, num, pos));
     }
 }

@@ -49,15 +49,15 @@ public static class MobStarter
             mobs = new List<StateController>();
         }
         // Mobs added before StartAI wait in the list and are started in one batch by StartAI.
+        // Every neutral mob in the list, loaded or spawned, raises the neutral count.
         mobs.Add(mob);
+        if (mob.mob.isNeutral)
+            neutralMobsCount++;
 
         if (aiStarted)
         {
-            // Once AI has started, a new mob is activated immediately. Only these later-added
-            // neutral mobs raise the neutral count.
+            // Once AI has started, a new mob is activated immediately.
             StartAI(mobs.Count - 1);
-            if (mob.mob.isNeutral)
-                neutralMobsCount++;
         }
     }
 
@@ -95,10 +95,8 @@ public static class MobStarter
         {
             if (mobs.Count > 0)
             {
-                mobs.Remove(mob);
-                // Decrements for every neutral mob removed, including ones added before AI
-                // started.
-                if (mob.mob.isNeutral)
+                // Decrements only for a neutral mob that was in the list, and so was counted.
+                if (mobs.Remove(mob) && mob.mob.isNeutral)
                     neutralMobsCount--;
             }
         }
@@ -108,19 +106,15 @@ public static class MobStarter
     {
         if (mobs != null)
         {
-            if (mobs.Count > 0)
+            // The file layout is the mob count followed by each mob's own record. LoadMobs
+            // reads an id string first, so each record has to begin with that id. An empty list
+            // writes a count of 0, so mobs removed since an earlier save do not come back.
+            using (BinaryWriter writer = new BinaryWriter(File.Open(path + "Mobs", FileMode.Create)))
             {
-                // The file layout is the mob count followed by each mob's own record. LoadMobs
-                // reads an id string first, so each record has to begin with that id.
-                using (BinaryWriter writer = new BinaryWriter(File.Open(path + "Mobs", FileMode.Create)))
+                writer.Write(mobs.Count);
+                for (int i = 0; i < mobs.Count; i++)
                 {
-                    // Nothing is written when there are no mobs, so an earlier file is left in
-                    // place.
-                    writer.Write(mobs.Count);
-                    for (int i = 0; i < mobs.Count; i++)
-                    {
-                        mobs[i].mob.SaveMob(writer);
-                    }
+                    mobs[i].mob.SaveMob(writer);
                 }
             }
         }
@@ -157,7 +151,17 @@ public static class MobStarter
                         break;
                     }
                     string id = reader.ReadString();
-                    var mob = GameObject.Instantiate(VoxelPlayEnvironment.instance.world.mobBase.FindMob(id));
+                    var prefab = VoxelPlayEnvironment.instance.world.mobBase.FindMob(id);
+                    if (!prefab)
+                    {
+                        // An id no longer in the mob base: its health, position and chase flag
+                        // are skipped and the next record is read.
+                        reader.ReadInt32();
+                        SaveSystem.DecodeVector3Binary(reader);
+                        reader.ReadBoolean();
+                        continue;
+                    }
+                    var mob = GameObject.Instantiate(prefab);
                     if (mob)
                     {
                         // LoadMob has to consume exactly the bytes that SaveMob wrote, or every

@@ -26,7 +26,7 @@ public class TribalMob : BasicMob
     }
 
     /// <summary>
-    /// The alert goes out before the survivor is removed, so the tribe is called even when this mob
+    /// The alert goes out before a killed mob is removed, so the tribe is called even when this mob
     /// then leaves it.
     /// </summary>
     public override void Damage(int damage, Element damageElement, Transform attacker)
@@ -35,9 +35,9 @@ public class TribalMob : BasicMob
 
         Tribal.CallForTribe(this);
 
-        // Only a mob that survives the hit leaves the tribe here; a mob at zero or less health
-        // stays in the list.
-        if (health > 0)
+        // Only a mob killed by the hit leaves the tribe here; a survivor stays in the list and
+        // answers later calls.
+        if (health <= 0)
         {
             Tribal.RemoveForTribe(this);
         }

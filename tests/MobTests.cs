@@ -51,6 +51,10 @@ public class MobTests
         Play.Run("tap ActionButton", "wait 0.5");
         Assert.Equal("Chase", other.controller.currentState.name);
         Assert.Same(player, other.controller.chaseTarget);
+        // The survivor stays in the tribe; a killed one leaves it.
+        Assert.Contains(tribal, Tribal.mobs);
+        tribal.Damage(20, Element.Normal, player);
+        Assert.DoesNotContain(tribal, Tribal.mobs);
     }
 
     [Fact]
@@ -110,8 +114,14 @@ public class MobTests
         Assert.Equal(tribals + 1, Object.FindObjectsOfType<TribalMob>().Length);
         Assert.Equal(MobSpawner.instance.maxNeutralMobs, MobStarter.neutralMobsCount);
 
-        // Far out, every new chunk holding the ground gets one group of 2 to 3 deer.
+        // Far out, every new chunk holding the ground gets one group of 2 to 3 deer, even after
+        // empty groups and on a night without monsters.
         mobBase.spawnRate = 1000;
+        mobBase.monsterMobs.Clear();
+        mobBase.peacefulMobs[0].minRate = mobBase.peacefulMobs[0].maxRate = 0;
+        player.position = new Vector3(-5000.5f, 10.89f, 0.5f);
+        Play.Run("wait 10");
+        (mobBase.peacefulMobs[0].minRate, mobBase.peacefulMobs[0].maxRate) = (2, 3);
         player.position = new Vector3(5000.5f, 10.89f, 0.5f);
         Play.Run("wait 3");
         var deer = Object.FindObjectsOfType<BasicMob>().Where(m => m.id == "deer" && m.transform.position.x > 4900).ToList();
@@ -219,6 +229,8 @@ public class MobTests
         var other = Spawn<BasicMob>("deer", 22.5f, 21.5f);
         Assert.True(findPrey.Decide(deer.controller));
         Assert.Same(other.transform, deer.controller.chaseTarget);
+        other.transform.position = new Vector3(40.5f, 10, 40.5f);
+        Assert.False(findPrey.Decide(deer.controller));
         Object.DestroyImmediate(other.gameObject);
         Assert.False(findPrey.Decide(deer.controller));
     }
@@ -258,7 +270,11 @@ public class MobTests
         var call = Make<RecievedCallDecision>();
         c.hasCall = false;
         Assert.False(call.Decide(c));
+        Assert.False(call.Decide(c));
+        c.hasCall = true;
         Assert.True(call.Decide(c));
+        Assert.False(call.Decide(c));
+        c.hasCall = true;
         c.chaseTarget = null;
         Assert.False(call.Decide(c));
         var damage = Make<RecievedDamageDecision>();

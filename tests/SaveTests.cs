@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using VoxelPlay;
 using Xunit;
@@ -64,6 +65,10 @@ public class SaveTests
         // A loaded door opens both halves again.
         InteractablesManager.Interact(VoxelType.Door, Door, 0);
         Assert.Equal((1, 1), (env.GetVoxel(Door).rotation, env.GetVoxel(Door + Vector3.up).rotation));
+        // With every mob gone, a save leaves none to come back.
+        foreach (var mob in Object.FindObjectsOfType<BasicMob>()) mob.Damage(99, Element.Normal);
+        Play.Run("wait 1", "key Escape", "tap SaveButton", "tap ExitButton", "tap World0", "tap ContinueButton", "wait 5");
+        Assert.Empty(Object.FindObjectsOfType<BasicMob>());
 
         Play.Run("key Escape", "tap ResetButton");
         Assert.Empty(Directory.GetFiles(Path.Combine(data, "VoxelPlay")));
@@ -71,7 +76,7 @@ public class SaveTests
     }
 
     [Fact]
-    public void AnInventoryFileWithoutChestOrFurnaceLoadsAndNoExpFileStartsAtLevelOne()
+    public void AnInventoryFileWithoutChestOrFurnaceLoadsNoExpFileStartsAtLevelOneAndAnUnknownMobIsSkipped()
     {
         var data = Play.World();
         var player = Host.controller.player;
@@ -82,10 +87,20 @@ public class SaveTests
         using (var bw = new BinaryWriter(File.Open(slot + "Inv", FileMode.Create)))
             SaveSystem.SaveInventory(bw, player.inventory);
         File.Delete(slot + "Exp");
+        using (var bw = new BinaryWriter(File.Open(slot + "Mobs", FileMode.Create)))
+        {
+            bw.Write(2);
+            foreach (var id in new[] { "wolf", "tribal" }) { bw.Write(id); bw.Write(5); SaveSystem.EncodeVector3Binary(bw, new Vector3(3.5f, 10, 3.5f)); bw.Write(false); }
+        }
 
         Host.Start(data);
         var shown = Play.Run("tap World0", "tap ContinueButton", "wait 5", "show");
         Assert.Equal(("log", 5), (Host.controller.player.inventory[0].item.name, Host.controller.player.inventory[0].quantity));
         Assert.Contains("level 1 exp 0 points 0", shown);
+        // The loaded tribal counts toward the neutral cap until it dies.
+        var tribal = Object.FindObjectsOfType<TribalMob>().Single();
+        Assert.Equal((5, 1), (tribal.GetHealth(), MobStarter.neutralMobsCount));
+        tribal.Damage(9, Element.Normal);
+        Assert.Equal(0, MobStarter.neutralMobsCount);
     }
 }
