@@ -120,11 +120,12 @@ public class BasicMob : MonoBehaviour, IDamageable
 
                 if (rigidbody)
                 {
-                    // Sun damage skips knockback and flash, as does a hit (fall damage included)
-                    // while a knockback runs: only then is the body not kinematic.
-                    if (damageElement != Element.Sun && rigidbody.isKinematic)
+                    // Sun damage skips knockback and flash. A hit (fall damage included) while a
+                    // knockback runs, when the body is not kinematic, starts no second knockback.
+                    if (damageElement != Element.Sun)
                     {
-                        StartCoroutine(HitLand());
+                        if (rigidbody.isKinematic)
+                            StartCoroutine(HitLand());
                         StartCoroutine(FlashMob());
                     }
                 }

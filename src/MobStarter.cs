@@ -106,16 +106,23 @@ public static class MobStarter
     {
         if (mobs != null)
         {
-            // The file layout is the mob count followed by each mob's own record. LoadMobs
-            // reads an id string first, so each record has to begin with that id. An empty list
-            // writes a count of 0, so mobs removed since an earlier save do not come back.
-            using (BinaryWriter writer = new BinaryWriter(File.Open(path + "Mobs", FileMode.Create)))
+            if (mobs.Count > 0)
             {
-                writer.Write(mobs.Count);
-                for (int i = 0; i < mobs.Count; i++)
+                // The file layout is the mob count followed by each mob's own record. LoadMobs
+                // reads an id string first, so each record has to begin with that id.
+                using (BinaryWriter writer = new BinaryWriter(File.Open(path + "Mobs", FileMode.Create)))
                 {
-                    mobs[i].mob.SaveMob(writer);
+                    writer.Write(mobs.Count);
+                    for (int i = 0; i < mobs.Count; i++)
+                    {
+                        mobs[i].mob.SaveMob(writer);
+                    }
                 }
+            }
+            else
+            {
+                // With no mobs left the file of an earlier save is deleted.
+                File.Delete(path + "Mobs");
             }
         }
         if (paintedChunks != null)
