@@ -87,8 +87,9 @@ public class Crafting : MonoBehaviour
 
     public void RecipeSelected(CraftingRecipe recipe, CellState stateCell)
     {
-        // Re-selecting the current recipe returns early so the grid is not redrawn.
-        if (this.currentRecipe != recipe)
+        // Re-selecting the current recipe, still craftable, returns early so the grid is not
+        // redrawn; in any other state it is drawn again and its result cleared.
+        if (this.currentRecipe != recipe || stateCell != CellState.Normal)
         {
             ClearGrid();
         }

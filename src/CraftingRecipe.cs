@@ -51,8 +51,8 @@ public class CraftingRecipe : ScriptableObject
     }
 
     /// <summary>
-    /// Empty cells must line up and each filled cell must hold the right item. ratio ends as how
-    /// many whole times the recipe fits.
+    /// The grid must have size*size cells, empty cells must line up and each filled cell must hold
+    /// the right item at least once. ratio ends as how many whole times the recipe fits.
     /// </summary>
     public bool Compare(InventoryItem[] grid)
     {
@@ -97,10 +97,12 @@ public class CraftingRecipe : ScriptableObject
                     }
                 }
             }
-            return true;
+            // A cell holding less than its recipe quantity gives ratio 0: the grid does not make
+            // the recipe even once.
+            return ratio != 0;
         }
 
-        return true;
+        return false;
     }
 
 

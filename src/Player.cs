@@ -139,6 +139,9 @@ public class Player : IInventory, IExperience, IDamageable
                     AddItemToItemCount(item.id, quantity);
                     return 0;
                 }
+                // The passes below count only what they store, so the part this slot took is
+                // counted here.
+                AddItemToItemCount(item.id, quantity - left);
             }
         }
         // Items with a max stack of 1 never merge, so the stacking passes are skipped.
@@ -190,21 +193,22 @@ public class Player : IInventory, IExperience, IDamageable
     }
 
     /// <summary>
-    /// Removes from the selected hotbar slot and lowers itemsCount by the requested quantity, not
-    /// by what the cell actually had.
+    /// Removes from the selected hotbar slot and lowers itemsCount by what the cell actually had,
+    /// at most the requested quantity.
     /// </summary>
     public void RemoveItem(int quantity = 1)
     {
         if (quantity > 0 && quickAccessSelectedIndex != -1 && !inventory[quickAccessSelectedIndex].IsEmpty())
         {
-            AddItemToItemCount(inventory[quickAccessSelectedIndex].item.id, -quantity);
-            inventory[quickAccessSelectedIndex].RemoveItem(quantity);
+            string id = inventory[quickAccessSelectedIndex].item.id;
+            AddItemToItemCount(id, inventory[quickAccessSelectedIndex].RemoveItem(quantity) - quantity);
         }
     }
 
     /// <summary>
     /// Takes from cells in index order until the quantity is covered. If the cells run out, only
-    /// the part actually removed (the last returned remainder) is subtracted from itemsCount.
+    /// the part actually removed (the quantity less the last returned remainder) is subtracted
+    /// from itemsCount.
     /// </summary>
     public void RemoveItem(string item, int quantity = 1)
     {
@@ -222,7 +226,7 @@ public class Player : IInventory, IExperience, IDamageable
             }
         }
 
-        AddItemToItemCount(item, -left);
+        AddItemToItemCount(item, left - quantity);
         return;
     }
 
@@ -315,13 +319,16 @@ public class Player : IInventory, IExperience, IDamageable
     }
 
     /// <summary>
-    /// Pulls an out-of-range selection back to -1 before refreshing.
+    /// Pulls an out-of-range selection back to -1 and the hand to defaults, as index -1 does above;
+    /// a valid one is refreshed.
     /// </summary>
     public void ChangeQuickAccessIndex()
     {
         if (quickAccessSelectedIndex < 0 || quickAccessSelectedIndex >= quickAccessNum)
         {
             quickAccessSelectedIndex = -1;
+            SelectTool();
+            return;
         }
         UpdateSelectedItem();
     }
@@ -352,7 +359,7 @@ public class Player : IInventory, IExperience, IDamageable
                     }
 
                 if (quickAccessSelectedIndex == -1) quickAccessSelectedIndex = 0;
-                SwitchItems(quickAccessSelectedIndex, true, i, true);
+                SwitchItems(i, false, quickAccessSelectedIndex, false);
                 ChangeQuickAccessIndex();
                 return;
             }
@@ -551,8 +558,8 @@ public class Player : IInventory, IExperience, IDamageable
 
     public void SubstractExperience(int newExperience)
     {
-        experience -= newExperience;
-        if (level - 1 <= 1 && levelList[level - 1] > experience)
+        VoxelPlayEnvironment.instance.experience -= newExperience;
+        if (level - 1 >= 1 && levelList[level - 1] > VoxelPlayEnvironment.instance.experience)
         {
             level--;
             VoxelPlayEnvironment.instance.level = level;
@@ -570,6 +577,7 @@ public class Player : IInventory, IExperience, IDamageable
             inventory[quickAccessSelectedIndex].durability -= damage;
             if (inventory[quickAccessSelectedIndex].durability <= 0)
             {
+                AddItemToItemCount(inventory[quickAccessSelectedIndex].item.id, -inventory[quickAccessSelectedIndex].quantity);
                 inventory[quickAccessSelectedIndex].Clear();
                 holdingTool = ToolType.Hand;
                 toolMaterial = BlockMaterial.None;
@@ -663,6 +671,7 @@ public class Player : IInventory, IExperience, IDamageable
         if (File.Exists(file))
         {
             ClearInventory();
+            itemsCount.Clear();
             using (BinaryReader br = new BinaryReader(File.Open(file, FileMode.Open)))
             {
                 LoadInventory(br);
@@ -692,8 +701,7 @@ public class Player : IInventory, IExperience, IDamageable
             inventory[index].ChangeItem(SaveSystem.LoadItem(br));
             if (!inventory[index].IsEmpty())
             {
-                // Loaded items are added back into itemsCount, and that total is not reset before
-                // loading.
+                // Loaded items are added back into itemsCount, which Load empties with the cells.
                 AddItemToItemCount(inventory[index].item.id, inventory[index].quantity);
             }
         }
@@ -734,6 +742,7 @@ public class Player : IInventory, IExperience, IDamageable
             // Without an Exp file the shared experience state starts at level 1 with nothing
             // earned.
             VoxelPlayEnvironment.instance.level = 1;
+            level = 1;
             VoxelPlayEnvironment.instance.levelPoints = 0;
             VoxelPlayEnvironment.instance.experience = 0;
         }
@@ -952,6 +961,7 @@ public class Player : IInventory, IExperience, IDamageable
                 // away by hand.
                 VoxelPlayEnvironment.instance.CreateRecoverableVoxel(pos, inventory[i].item, Color.white,
                                     1, inventory[i].quantity, inventory[i].durability, 120);
+                AddItemToItemCount(inventory[i].item.id, -inventory[i].quantity);
                 inventory[i].Clear();
             }
         }

@@ -93,11 +93,11 @@ public class Smelting : MonoBehaviour
     {
         if(currentFurnace.fuel != null && currentFurnace.fuelQuantity > 0)
         {
-            // If the remembered cell now holds a different item, forget it and fall back to the
-            // general inventory.
+            // If the remembered cell now holds a different item or has no room, forget it and fall
+            // back to the general inventory.
             if (fuelIndex != -1)
             {
-                if(fuelInventory[fuelIndex].item == currentFurnace.fuel || fuelInventory[fuelIndex].item == null)
+                if((fuelInventory[fuelIndex].item == currentFurnace.fuel && fuelInventory[fuelIndex].quantity + quantity <= currentFurnace.fuel.maxQuantity) || fuelInventory[fuelIndex].item == null)
                 {
                     fuelInventory[fuelIndex].AddItem(currentFurnace.fuel, quantity, -1);
                     env.playerInventory.AddItemCount(currentFurnace.fuel.id, quantity);
@@ -160,8 +160,13 @@ public class Smelting : MonoBehaviour
     {
         if(currentFurnace.smeltingItem != null && currentFurnace.smeltingItemQuantity > 0)
         {
-            // Gives back at most what is held. With 3 held and 5 asked, 3 go back.
-            env.playerInventory.AddItem(currentFurnace.smeltingItem, -1, currentFurnace.smeltingItemQuantity < quantity ? currentFurnace.smeltingItemQuantity : quantity);
+            // Gives back at most what is held. With 3 held and 5 asked, 3 go back; what does not
+            // fit is dropped at the player.
+            int output = env.playerInventory.AddItem(currentFurnace.smeltingItem, -1, currentFurnace.smeltingItemQuantity < quantity ? currentFurnace.smeltingItemQuantity : quantity);
+            if (output > 0)
+            {
+                env.CreateRecoverableVoxel(env.characterController.transform.position, currentFurnace.smeltingItem, Color.white, 1f, output);
+            }
             currentFurnace.smeltingItemQuantity -= quantity;
         }
         // An empty input also drops the recipe and locks the button.
@@ -222,9 +227,11 @@ public class Smelting : MonoBehaviour
     {
         if (currentFurnace.StartSmelt())
         {
-            // One coroutine serves all furnaces, so it is started only when none is running.
+            // One coroutine serves all furnaces, so it is started only when none is running. One
+            // still in its last wait would go on beside the new one, so it is stopped first.
             if (!smeltingRunning)
             {
+                StopAllCoroutines();
                 StartCoroutine("ProcessSmelting");
             }
         }

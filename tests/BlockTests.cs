@@ -65,9 +65,11 @@ public class BlockTests
         Assert.Contains("Hotbar0: grass 1", Play.Run("show"));
         Assert.Empty(Pickups);
 
+        Play.Run("tap Hotbar1");
         Env.CreateRecoverableVoxel(new Vector3(0.5f, 10.5f, 0.5f), Host.items["dirt"], Color.white, quantity: 64 * 24);
         Play.Run("wait 3.5");
         Assert.Equal(64 * 23, Player.inventory.Skip(1).Sum(c => c.quantity));
+        Assert.True(Player.CheckIfAvailable(Host.items["dirt"], 64 * 23));
         Assert.Equal(64, Assert.Single(Pickups).quantity);
     }
 
@@ -81,6 +83,9 @@ public class BlockTests
         Assert.Equal(0, RotationAt(1, 10, 0));
         Assert.Equal(4, Player.inventory[0].quantity);
         Assert.Equal(5, Env.experience);
+        Player.RemoveItem(9);
+        Player.AddItem(Host.items["planks"], -1, 1);
+        Assert.True(Player.CheckIfAvailable(Host.items["planks"], 1));
     }
 
     [Fact]
@@ -112,6 +117,7 @@ public class BlockTests
     {
         Play.World();
         var hand = Host.controller.GetComponentInChildren<VoxelBlock>();
+        Player.ChangeQuickAccessIndex();
         Give("grass", 1);
         Assert.True(hand.top.enabled);
         Assert.Equal(Host.voxels["grass"].textureTop, hand.topMaterial.GetTexture("_MainTex"));
@@ -127,6 +133,10 @@ public class BlockTests
         Assert.Equal(1, Player.GetDamage());
         Assert.Equal(0.66667f, Player.GetDamage(BlockMaterial.None, ToolType.Hand, out _), 3);
         Assert.Equal((int)ToolType.Hand, Host.controller.animator.GetInteger("AnimEnum"));
+
+        Player.inventory[7].ChangeItem(Host.items["stone"], 2);
+        Player.FindItem(Host.voxels["stone"]);
+        Assert.Equal((2, Host.items["stone"]), (Player.quickAccessSelectedIndex, Player.inventory[2].item));
     }
 
     [Fact]
@@ -152,6 +162,7 @@ public class BlockTests
 
         Play.Run("drag TouchPad 0 -400 0.5", "hold ActionButton 4");
         Assert.True(Player.inventory[0].IsEmpty());
+        Assert.False(Player.CheckIfAvailable(Host.items["pickaxe"], 1));
         Assert.Equal(ToolType.Hand, Player.holdingTool);
         Assert.Equal(1, Player.GetDamage());
     }

@@ -45,6 +45,13 @@ public class CraftingTests
         Assert.Contains("Building1: chest  NoRes selected", shown);
         Assert.Contains("points 0", shown);
 
+        // Chosen again without resources after the stock dropped, the recipe crafts nothing.
+        Play.Run("tap Materials0");
+        Host.controller.player.RemoveItem("log", 1);
+        Host.env.levelPoints = 0;
+        Play.Run("tap Materials0", "tap CraftResult");
+        Assert.False(Has("planks", 5));
+
         Assert.DoesNotContain("[CraftingWindow]", Play.Run("tap CraftingCloseButton", "show"));
     }
 
@@ -97,6 +104,11 @@ public class CraftingTests
         door[0].quantity = 2;
         door[1].quantity = 3;
         Assert.True(book.SearchInSize(door).IsEmpty());
+
+        var two = ScriptableObject.CreateInstance<CraftingRecipe>();
+        (two.size, two.ingredientsID, two.recipe, two.quantityIngridients) = (1, new[] { "log" }, new[] { 0 }, new[] { 2 });
+        Assert.False(two.Compare(Grid(("log", 1))));
+        Assert.False(two.Compare(Grid(("log", 2), (null, 0), (null, 0), (null, 0))));
     }
 
     [Fact]

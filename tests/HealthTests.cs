@@ -85,6 +85,9 @@ public class HealthTests
         Play.World();
         var env = VoxelPlayEnvironment.instance;
         var player = Host.controller.player;
+        player.SubstractExperience(5);
+        player.SubstractExperience(5);
+        Assert.Equal(1, env.level);
         player.AddExperience(100000);
         Assert.Equal((2, 0, 2), (env.level, env.experience, env.levelPoints));
         for (int i = 0; i < 13; i++) player.AddExperience(100000);

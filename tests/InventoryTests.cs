@@ -109,6 +109,8 @@ public class InventoryTests
         Assert.Contains("Hotbar1: dirt 64", shown);
         Assert.True(Player.CheckIfAvailable(dirt, 132));
         Assert.False(Player.CheckIfAvailable(planks, 1));
+        Player.RemoveItem("dirt", 200);
+        Assert.False(Player.CheckIfAvailable(dirt, 1));
     }
 
     [Fact]
@@ -132,5 +134,9 @@ public class InventoryTests
         Player.ThrowAwayItems(true, 0, here);
         Assert.True(chests.currentChest.chestInventory[0].IsEmpty());
         Assert.Equal(7, Dropped("dirt").quantity);
+
+        Player.AddItem(dirt, -1, 3);
+        Player.RespawnAtSpawnPoint();
+        Assert.False(Player.CheckIfAvailable(dirt, 1));
     }
 }

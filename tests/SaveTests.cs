@@ -87,5 +87,11 @@ public class SaveTests
         var shown = Play.Run("tap World0", "tap ContinueButton", "wait 5", "show");
         Assert.Equal(("log", 5), (Host.controller.player.inventory[0].item.name, Host.controller.player.inventory[0].quantity));
         Assert.Contains("level 1 exp 0 points 0", shown);
+        player = Host.controller.player;
+        player.AddExperience(100000);
+        player.Load(slot);
+        player.AddExperience(500);
+        Assert.Equal(2, VoxelPlayEnvironment.instance.level);
+        Assert.False(player.CheckIfAvailable(Host.items["log"], 6));
     }
 }

@@ -136,5 +136,24 @@ public class SmeltingTests
         Play.Run("tap Smelting1", "tap StartButton");
         Assert.Null(smelting.currentFurnace.recipe);
         Assert.Equal(2, Host.env.levelPoints);
+
+        // Started again while the loop waits after its last pass, the furnace runs at one speed.
+        Play.Run("tap FurnaceCloseButton");
+        Open(Second);
+        var f = smelting.currentFurnace;
+        Play.Run("tap Fuel1", "tap Smelting0", "tap StartButton", "tap FurnaceInput");
+        for (int i = 0; i < 100 && f.smeltingRunning; i++) Play.Run("wait 0.1");
+        Play.Run("tap Fuel0", "tap Smelting0", "tap StartButton", "wait 2");
+        Assert.InRange(f.timeTillSmelt, 0.1f, 0.35f);
+
+        // Input, or fuel whose cell has since filled up, taken back into a full inventory is dropped.
+        int Dropped(string id) => Object.FindObjectsOfType<RecoverableVoxel>().Single(d => d.item == Host.items[id]).quantity;
+        Play.Run("tap Smelting0");
+        for (int i = 0; i < 24; i++) player.AddItem(Host.items["stone"], -1, 64);
+        Play.Run("tap FurnaceInput", "tap Fuel2");
+        Assert.Equal(1, Dropped("ore"));
+        player.AddItem(Host.items["coal"], -1, 64);
+        Play.Run("tap FurnaceFuel");
+        Assert.Equal(1, Dropped("coal"));
     }
 }
