@@ -102,5 +102,11 @@ public class SaveTests
         Assert.Equal((5, 1), (tribal.GetHealth(), MobStarter.neutralMobsCount));
         tribal.Damage(9, Element.Normal);
         Assert.Equal(0, MobStarter.neutralMobsCount);
+        player = Host.controller.player;
+        player.AddExperience(100000);
+        player.Load(slot);
+        player.AddExperience(500);
+        Assert.Equal(2, VoxelPlayEnvironment.instance.level);
+        Assert.False(player.CheckIfAvailable(Host.items["log"], 6));
     }
 }
