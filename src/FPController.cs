@@ -92,7 +92,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 	/// space; chunks further out are destroyed. With limitArea off the default contents are always
 	/// kept.
 	/// </summary>
-	void cf(Vector3 chunkCenter, out bool overrideDefaultContents, Voxel[] voxels, out bool isAboveSurface) {
+	void LimitChunkToArea(Vector3 chunkCenter, out bool overrideDefaultContents, Voxel[] voxels, out bool isAboveSurface) {
 		if (!limitArea) {
 			overrideDefaultContents = false;
 			isAboveSurface = true;
@@ -147,7 +147,7 @@ public class FPController : MonoBehaviour, IButtonPressing {
 	    env.buttonPressing = this;
 	    env.player = this;
 	    // Registered before the first chunks are built so the area limit applies to every chunk.
-	    env.OnChunkBeforeCreate += cf;
+	    env.OnChunkBeforeCreate += LimitChunkToArea;
 
 		hitTimer = Time.time;
 
@@ -718,15 +718,15 @@ public class FPController : MonoBehaviour, IButtonPressing {
 		    player.inventory[player.quickAccessSelectedIndex].item.category != ITEM_CATEGORY.NonPlaceableItem &&
 		    player.inventory[player.quickAccessSelectedIndex].item.category != ITEM_CATEGORY.Tool) {
 			Vector3 pos = Misc.RedoVoxelPosition(hitInfo.voxelCenter + hitInfo.normal);
-			bool text = player.inventory[player.quickAccessSelectedIndex].item.category == ITEM_CATEGORY.Torch;
+			bool canPlace = player.inventory[player.quickAccessSelectedIndex].item.category == ITEM_CATEGORY.Torch;
 			// Blocks are not placed within sqrt(0.5) of the player's body, camera or feet; torches
 			// skip this check.
-			text = text || Vector3.SqrMagnitude(pos - characterController.transform.position) >= 0.5f && Vector3.SqrMagnitude(pos - Camera.main.transform.position) >= 0.5f &&
+			canPlace = canPlace || Vector3.SqrMagnitude(pos - characterController.transform.position) >= 0.5f && Vector3.SqrMagnitude(pos - Camera.main.transform.position) >= 0.5f &&
 			       Vector3.SqrMagnitude(pos - (characterController.transform.position - new Vector3(0,0.9f,0))) >= 0.5f;
-			text = text && InteractablesManager.CheckDynamicItem(pos);
+			canPlace = canPlace && InteractablesManager.CheckDynamicItem(pos);
 			Vector3 pos2 = pos;
 			
-			if (text &&
+			if (canPlace &&
 			    player.inventory[player.quickAccessSelectedIndex].item.category == ITEM_CATEGORY.Voxel) {
 				if (player.inventory[player.quickAccessSelectedIndex].item.voxelType.modelPieces.Length != 0) {
 					var y = cameraTransform.rotation.eulerAngles.y;
@@ -740,15 +740,15 @@ public class FPController : MonoBehaviour, IButtonPressing {
 					y *= 90;
 					pos2 = Misc.RotatePointAroundPivot(pos + player.inventory[player.quickAccessSelectedIndex].item.voxelType.modelDirection, pos, y);
 					pos2 = Misc.RedoVoxelPosition(pos2);
-					text = text && InteractablesManager.CheckDynamicItem(pos2);
-					if (text) {
+					canPlace = canPlace && InteractablesManager.CheckDynamicItem(pos2);
+					if (canPlace) {
 						var v = env.GetVoxel(pos2, false, false);
-						text = text && (v.isEmpty || v.type.renderType == RenderType.CutoutCross || v.hasWater);
+						canPlace = canPlace && (v.isEmpty || v.type.renderType == RenderType.CutoutCross || v.hasWater);
 					}
 				}
 			}
 
-			if (text) {
+			if (canPlace) {
 				var emptyVoxel = env.GetVoxel(pos, false).isEmpty;
 				// Flora on the hit cell is replaced instead of building next to it.
 				if (hitInfo.voxel.type.renderType == RenderType.CutoutCross) {
@@ -773,14 +773,14 @@ public class FPController : MonoBehaviour, IButtonPressing {
 					case ITEM_CATEGORY.Voxel:
 						var orientation = 3;
 						if (player.inventory[player.quickAccessSelectedIndex].item.voxelType.placeFacingPlayer) {
-							var z = cameraTransform.rotation.eulerAngles.y;
+							var y = cameraTransform.rotation.eulerAngles.y;
 							// Facing blocks get orientation 0..3 from the yaw in 90-degree sectors
 							// centred on the axes, with the sector around 0 degrees using 3.
-							if (z <= 45f || z >= 315) {
+							if (y <= 45f || y >= 315) {
 								orientation = 3;
 							}
 							else {
-								orientation = (int) (z - 45) / 90;
+								orientation = (int) (y - 45) / 90;
 							}
 						}
 
