@@ -62,12 +62,12 @@ public class Furnace
         {
             return false;
         }
-        bool hasRanout = false;
+        bool canSmelt = false;
         if(recipe != null)
         {
             // True when the output slot can take this recipe's result and input remains. The slot
             // must be empty or hold the same item, below its max stack.
-            hasRanout = (resultSlot == recipe.result || resultSlot == null || resultQuantity == 0) && smeltingItemQuantity > 0 && resultQuantity < recipe.result.maxQuantity;
+            canSmelt = (resultSlot == recipe.result || resultSlot == null || resultQuantity == 0) && smeltingItemQuantity > 0 && resultQuantity < recipe.result.maxQuantity;
         }
         bool refueled = true;
 
@@ -76,7 +76,7 @@ public class Furnace
         fuelLeft -= timeBetweensChecks;
         if (fuelLeft <= 0)
         {
-            if (hasRanout && fuelQuantity > 0)
+            if (canSmelt && fuelQuantity > 0)
             {
                 fuelLeft = fuel.fireDurability;
                 // Holds the full burn time of the unit just lit.
@@ -95,7 +95,7 @@ public class Furnace
             }
         }
 
-        if (refueled && hasRanout)
+        if (refueled && canSmelt)
         {
             // timeToSmelt is the fraction of one item gained per check. 0.25 yields an item every
             // 4 checks.
@@ -122,7 +122,7 @@ public class Furnace
         }
 
         // Stays on while fuel still burns or input can smelt, and stops only when both fail.
-        smeltingRunning = refueled || hasRanout;
+        smeltingRunning = refueled || canSmelt;
 
         return smeltingRunning;
     }
