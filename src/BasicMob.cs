@@ -220,7 +220,7 @@ public class BasicMob : MonoBehaviour, IDamageable
         }
         else
         {
-            Collider[] colliders = Physics.OverlapSphere(transform.TransformPoint(attackPosition), attackRadius, LayerMask.GetMask(new string[] { "Mob" }) | LayerMask.GetMask(new string[] { "Player" }) | LayerMask.GetMask(new string[] { "Monster" }));
+            Collider[] colliders = Physics.OverlapSphere(transform.TransformPoint(attackPosition), attackRadius, LayerMask.GetMask("Mob") | LayerMask.GetMask("Player") | LayerMask.GetMask("Monster"));
 
             if (colliders != null)
             {

@@ -112,8 +112,7 @@ public class CraftingGridUI : MonoBehaviour
             {
                 cells[i] = Instantiate(cellPrefab, gridLayout.transform).GetComponent<InventoryCellUI>();
             }
-            int index = i;
-            cells[i].SetIndex(index);
+            cells[i].SetIndex(i);
             cells[i].SetDragability(false);
             cells[i].SetClickability(false);
             

@@ -77,8 +77,7 @@ public class Player : IInventory, IExperience, IDamageable
         itemsCount = new Dictionary<string, int>();
         for (int i = 0; i < inventory.Length; i++)
         {
-            int j = i;
-            inventory[i].SetIndex(j);
+            inventory[i].SetIndex(i);
             inventory[i].itemChanged += UpdateItems;
         }
     }
@@ -939,7 +938,7 @@ public class Player : IInventory, IExperience, IDamageable
         }
         RemoveInventory();
 
-        ((Component) VoxelPlayEnvironment.instance.player).transform.position = spawnPoint;
+        VoxelPlayEnvironment.instance.player.transform.position = spawnPoint;
     }
 
     public void Die()
@@ -952,7 +951,7 @@ public class Player : IInventory, IExperience, IDamageable
 
     void RemoveInventory()
     {
-        Vector3 pos = ((Component) VoxelPlayEnvironment.instance.player).transform.position;
+        Vector3 pos = VoxelPlayEnvironment.instance.player.transform.position;
         for (int i = 0; i < inventory.Length; i++)
         {
             if (!inventory[i].IsEmpty())
