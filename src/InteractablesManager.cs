@@ -314,15 +314,15 @@ public static class InteractablesManager
     /// </summary>
     public static void LoadDoors(string path)
     {
-        string dir = path + "Door";
+        string file = path + "Door";
 
-        if (File.Exists(dir))
+        if (File.Exists(file))
         {
-            using (BinaryReader br = new BinaryReader(File.Open(dir, FileMode.Open)))
+            using (BinaryReader br = new BinaryReader(File.Open(file, FileMode.Open)))
             {
-                int i = br.ReadInt32();
+                int count = br.ReadInt32();
 
-                for (int j = 0; j < i; j++)
+                for (int j = 0; j < count; j++)
                 {
                     Door door = new Door();
                     door.firstPosition = SaveSystem.DecodeVector3Binary(br);

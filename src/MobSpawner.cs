@@ -102,8 +102,8 @@ public class MobSpawner : MonoBehaviour
     {
         // maxRate is made inclusive. With minRate 2 and maxRate 4, the group holds 2 to 4 mobs. An
         // empty group is not queued, since it would stay at the head and block the later ones.
-        int num = Random.Range(mob.minRate, mob.maxRate + 1);
-        if (num > 0)
-            queue.Add(new MobSpawn(mob.mob, num, pos));
+        int quantity = Random.Range(mob.minRate, mob.maxRate + 1);
+        if (quantity > 0)
+            queue.Add(new MobSpawn(mob.mob, quantity, pos));
     }
 }

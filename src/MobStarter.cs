@@ -149,8 +149,8 @@ public static class MobStarter
         {
             using (BinaryReader reader = new BinaryReader(File.Open(file, FileMode.Open)))
             {
-                int num = reader.ReadInt32();
-                for (int i = 0; i < num; i++)
+                int count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
                 {
                     // Stops early if the file ends before the stored count is reached.
                     if (reader.BaseStream.Position == reader.BaseStream.Length)
@@ -173,10 +173,10 @@ public static class MobStarter
                     {
                         // LoadMob has to consume exactly the bytes that SaveMob wrote, or every
                         // later record is read misaligned.
-                        var stateController = mob.GetComponentInParent<BasicMob>();
-                        if (stateController)
+                        var basicMob = mob.GetComponentInParent<BasicMob>();
+                        if (basicMob)
                         {
-                            stateController.LoadMob(reader);
+                            basicMob.LoadMob(reader);
                         }
                     }
                 }
@@ -190,8 +190,8 @@ public static class MobStarter
             {
                 // The loaded list replaces any chunk list held in memory.
                 paintedChunks = new List<Vector3>();
-                int num = reader.ReadInt32();
-                for (int i = 0; i < num; i++)
+                int count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
                 {
                     paintedChunks.Add(SaveSystem.DecodeVector3Binary(reader));
                 }
