@@ -54,9 +54,9 @@ namespace CyneVik.Ads
 
         private void InitVars()
         {
-            // Adding zero allows the first interstitial at once. Later ones wait delayFromLastAd
-            // seconds.
-            nextAdTime = Time.time + 0f;
+            // delayBeforeFirstAd is left at zero, so the first interstitial may come at once. Later
+            // ones wait delayFromLastAd seconds.
+            nextAdTime = Time.time + delayBeforeFirstAd;
 
             delayFromLastAd = 40f;
             showAdOnExit = true;
