@@ -5,7 +5,7 @@ using VoxelPlay;
 using Xunit;
 
 /// <summary>
-/// Jobs 7 to 10 and 15: break blocks, pick items up, place blocks, hotbar and hand, doors and
+/// Break blocks, pick items up, place blocks, hotbar and hand, doors and
 /// beds. The player starts at (0.5, 10.9, 0.5) facing +z; "drag TouchPad 0 -400 0.5" aims at the
 /// grass in front, (0, 9, 1).
 /// </summary>

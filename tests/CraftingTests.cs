@@ -3,7 +3,7 @@ using UnityEngine;
 using VoxelPlay;
 using Xunit;
 
-/// <summary>Job 13: crafting at a table, and the recipe rules it rests on.</summary>
+/// <summary>Crafting at a table, and the recipe rules it rests on.</summary>
 public class CraftingTests
 {
     static readonly Vector3 Table = new Vector3(-1.5f, 10.5f, 3.5f);

@@ -3,7 +3,7 @@ using UnityEngine;
 using VoxelPlay;
 using Xunit;
 
-/// <summary>Jobs 16 and 17: health, death and respawn; experience and levels.</summary>
+/// <summary>Health, death and respawn; experience and levels.</summary>
 public class HealthTests
 {
     static int Health(string shown) =>

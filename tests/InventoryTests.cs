@@ -3,7 +3,7 @@ using UnityEngine;
 using VoxelPlay;
 using Xunit;
 
-/// <summary>The inventory window and chests (jobs 11 and 12) and the moves they rest on.</summary>
+/// <summary>The inventory window and chests, and the moves they rest on.</summary>
 public class InventoryTests
 {
     static Player Player => Host.controller.player;

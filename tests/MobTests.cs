@@ -5,7 +5,7 @@ using VoxelPlay;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Mob AI, hits and death, spawning and arrows (jobs 19 to 22), and the rules they rest on.</summary>
+/// <summary>Mob AI, hits and death, spawning and arrows, and the rules they rest on.</summary>
 public class MobTests
 {
     /// <summary>The world without peaceful groups and with the spawner off, at the given hour; the player at (0.5, 10.89, 0.5) facing +z.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using VoxelPlay;
 using Xunit;
 
-/// <summary>Job 18: save, load and reset across two program runs on one data folder.</summary>
+/// <summary>Save, load and reset across two program runs on one data folder.</summary>
 public class SaveTests
 {
     static readonly Vector3 FurnaceAt = new Vector3(0, 10, 3), ChestAt = new Vector3(2, 10, 3), Door = new Vector3(3.5f, 10.5f, 5.5f);

@@ -3,7 +3,7 @@ using UnityEngine;
 using VoxelPlay;
 using Xunit;
 
-/// <summary>Job 14: smelting in a furnace, and the furnace rules it rests on.</summary>
+/// <summary>Smelting in a furnace, and the furnace rules it rests on.</summary>
 public class SmeltingTests
 {
     static readonly Vector3 First = new Vector3(0, 10, 3), Second = new Vector3(5, 10, 3);
